@@ -1,0 +1,17 @@
+namespace NowhereProphet.GameEvents.Data
+{
+	using NowhereProphet;
+	using UnityEngine;
+	using Utility;
+
+	[System.Serializable]
+	public class GameEndNodeData : NodeData
+	{
+		public GameOverReason gameOverReason;
+		
+		public GameEndNodeData()
+		{
+			Name = "GameEnd";
+		}
+	}
+}

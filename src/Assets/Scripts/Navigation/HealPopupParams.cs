@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class HealPopupParams : ScreenParams {
+	public readonly int healCost;
+
+	public HealPopupParams(int cost) {
+		healCost = cost;
+	}
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace NowhereProphet.Convoy.Views
+{
+    public class PaginatedCardViewInteractive : PaginatedCardView
+    {
+        protected override void InitView(NowhereProphet.Conflict.Views.CardViewButton view)
+        {
+            base.InitView(view);
+            view.onCardClicked += HandleOnCardClicked;
+            view.SetNegativeOutline(true);
+            enabled = true;
+        }
+
+        public override void UpdateView()
+        {
+            base.UpdateView();
+            SetSelectedCard(null);
+        }
+
+        private bool interactable = true;
+        public void EnableInteraction(bool canInteract) {
+            if (interactable == canInteract)
+                return;
+
+            interactable = canInteract;
+
+            for (int i = 0; i < elementViews.Count; i++)
+            {
+                elementViews[i].SetInteractable(canInteract);
+            }
+
+            if (!interactable)
+            {
+                SetSelectedCard(null);
+            }
+        }
+
+        public event System.Action<NowhereProphet.Conflict.Views.CardViewButton> onCardSelected;
+
+        private NowhereProphet.Conflict.Views.CardViewButton selectedCard;
+
+        private void HandleOnCardClicked(NowhereProphet.Conflict.Views.CardViewButton view, PointerEventData eventData)
+        {
+            if (selectedCard == view || isBusy || !interactable) return;
+
+            SetSelectedCard(view);
+        }
+
+        private void SetSelectedCard(NowhereProphet.Conflict.Views.CardViewButton view) 
+        {
+            if (selectedCard != null)
+            {
+                selectedCard.cardVisuals.ShowAsNormalCard();
+            }
+
+            selectedCard = view;
+
+            if (selectedCard != null)
+            {
+                selectedCard.cardVisuals.ShowAsActiveCard(true);
+                SoundManager.PlaySfx("UIClickPositive");
+            }
+
+            if (onCardSelected != null)
+            {
+                onCardSelected(view);
+            }
+        }
+
+        public NowhereProphet.Conflict.Views.CardViewButton GetSelectedCardView()
+        {
+            return selectedCard;
+        }
+    }
+}

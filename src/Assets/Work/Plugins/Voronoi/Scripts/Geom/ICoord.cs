@@ -1,0 +1,7 @@
+namespace csDelaunay
+{
+	public interface ICoord
+	{
+		Vector2f Coord { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace csDelaunay
+{
+	public enum Winding
+	{
+		CLOCKWISE,
+		COUNTERCLOCKWISE,
+		NONE
+	}
+}

@@ -1,0 +1,9 @@
+namespace NowhereProphet.Conflict.Commands
+{
+    public interface IModifyResponderCommand
+    {
+        ICommandResponder GetResponder();
+
+        TriggerCaller.Action GetModifyResponderAction();
+    }
+}

@@ -1,0 +1,9 @@
+namespace NowhereProphet.Conflict.Commands
+{
+    public interface ITriggerResponderCommand
+    {
+        TriggerEventType GetTriggerEventType();
+
+        CommandChangeSet GetCommandChangeSet();
+    }
+}

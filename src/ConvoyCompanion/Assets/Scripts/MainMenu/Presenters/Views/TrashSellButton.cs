@@ -1,0 +1,9 @@
+using UnityEngine;
+using NowhereProphet.Conflict;
+
+namespace NowhereProphet.Convoy.Views
+{
+    public class TrashSellButton : MonoBehaviour
+    {
+    }
+}

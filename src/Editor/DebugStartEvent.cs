@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using NowhereProphet.UI;  
+using NowhereProphet.GameEvents;
+
+public class DebugStartEvent : MonoBehaviour
+{
+    public NowhereProphet.GameController gameController;
+    public InputField inputField;
+}

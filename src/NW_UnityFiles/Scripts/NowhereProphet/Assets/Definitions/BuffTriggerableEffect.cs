@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+using NowhereProphet.Conflict;
+using NowhereProphet.Conflict.Commands;
+using NowhereProphet.AssetPrototypes.Effects;
+using Nortevik.Localization;
+using NWP.Managers;
+
+namespace NowhereProphet.AssetPrototypes
+{
+	public class BuffTriggerableEffect : BuffTriggerable
+	{
+		public List<Effect> effects;
+
+		public override List<Command> GetResponseCommands(ConflictData data, TriggerEvent eventToTrigger, Leader owner, IEffectSource source, BoardToken target)
+		{
+			BoardBuff buff = source as BoardBuff;
+			if(buff == null) return EffectStack.EvaluateEffectStack(data, effects, owner, source, target);
+
+			BoardToken actualSource = data.GetTokenByUID( buff.ownerUID );
+			return EffectStack.EvaluateEffectStack(data, effects, owner, source, actualSource);
+		}
+	}
+}

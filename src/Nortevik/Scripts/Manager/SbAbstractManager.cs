@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SbAbstractManager : MonoBehaviour {
+	public virtual void Init() { }
+}

@@ -1,0 +1,11 @@
+namespace NowhereProphet.Save
+{
+    public interface ISaveTrigger
+    {
+        bool TriggerLoad(bool loadBackup);
+
+        bool TriggerSave();
+
+        bool TriggerDeleteSave();
+    }
+}

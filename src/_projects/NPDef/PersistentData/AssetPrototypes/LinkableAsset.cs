@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace NowhereProphet.AssetPrototypes
+{
+	public abstract class LinkableAsset : ScriptableObject
+	{
+		public string path;
+	}
+}
