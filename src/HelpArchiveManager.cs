@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using NowhereProphet.AssetPrototypes;
-using NowhereProphet.Saving;
 
 namespace NowhereProphet.Help
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MEC;
 using NowhereProphet.Convoy;
-using NowhereProphet.Player;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 

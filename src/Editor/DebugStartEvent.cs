@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using NowhereProphet.UI;  
 using NowhereProphet.GameEvents;
 
 public class DebugStartEvent : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using NowhereProphet.Travel;
 using NowhereProphet.Conflict.Views;
 using NowhereProphet.Conflict;
-using NowhereProphet.Travel.Building;
+using static NowhereProphet.Travel.Building;
 using NowhereProphet.Progress;
 
 namespace NowhereProphet {

@@ -4,12 +4,8 @@ using UnityEngine.UI;
 using UnityEngine.Serialization;
 using TMPro;
 using NowhereProphet.AssetPrototypes;
-using NowhereProphet.Actions;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
-using NowhereProphet.Conflict.Controllers;
-using NowhereProphet.Conflict.GameActions;
-using NowhereProphet.ResolveChecks;
 using NowhereProphet.Views;
 
 namespace NowhereProphet.Conflict.Views

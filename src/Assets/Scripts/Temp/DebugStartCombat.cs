@@ -4,7 +4,6 @@ using NowhereProphet.StateMachine;
 
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Travel;
-using NowhereProphet.Combat;
 
 namespace NowhereProphet.Temp
 {

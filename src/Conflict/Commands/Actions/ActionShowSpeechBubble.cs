@@ -1,6 +1,4 @@
-using NowhereProphet.Assets;
 using NowhereProphet.AssetPrototypes;
-using NowhereProphet.AssetPrototypes.Card;
 using NowhereProphet.Conflict.Views;
 using UnityEngine;
 

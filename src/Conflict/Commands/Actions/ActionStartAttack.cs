@@ -1,6 +1,5 @@
 namespace NowhereProphet.Conflict.Commands {
 
-  using NowhereProphet.AssetPrototypes.ValueDefinitions;
   using NowhereProphet.Conflict;
   using UnityEngine;
 

@@ -4,7 +4,7 @@ namespace NowhereProphet.Conflict.Commands {
   using System.Collections.Generic;
   using UnityEngine;
   using NowhereProphet.AssetPrototypes;
-  using NowhereProphet.AssetPrototypes.Buff;
+  using static NowhereProphet.AssetPrototypes.Buff;
 
   public class ActionStartTurn : ActionTurnChange, ITriggerResponderCommand {
     Leader leader;

@@ -1,5 +1,5 @@
 namespace NowhereProphet.Conflict.Commands {
-  using NowhereProphet.AssetPrototypes.Buff;
+  using static NowhereProphet.AssetPrototypes.Buff;
   using System.Collections.Generic;
 
   public abstract class ActionTurnChange : Command {

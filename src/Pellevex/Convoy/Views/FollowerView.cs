@@ -1,4 +1,3 @@
-using DG.Tweening;
 using NowhereProphet.Conflict;
 using NowhereProphet.Progress;
 using NowhereProphet.Travel.Views;

@@ -3,7 +3,6 @@ using NowhereProphet.GameEvents;
 using NowhereProphet.Menu;
 using NowhereProphet.Progress;
 using NowhereProphet.Save;
-using NowhereProphet.Nortevik.ScriptableObjectDatabase;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using NowhereProphet.Views;

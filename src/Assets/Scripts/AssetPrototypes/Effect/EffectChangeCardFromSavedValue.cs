@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using NowhereProphet.Conflict;
-using NowhereProphet.Conflict.Autonomy;
 using NowhereProphet.Conflict.Commands;
-using NowhereProphet.Utility;
 using UnityEngine;
 
 namespace NowhereProphet.AssetPrototypes.Effects

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using EditorGadgets;
 using NowhereProphet.Conflict;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Fabric;
 using NowhereProphet.Conflict;
 
 namespace NowhereProphet.AssetPrototypes.Effects

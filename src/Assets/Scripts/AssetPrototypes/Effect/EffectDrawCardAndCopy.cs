@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using NowhereProphet.Convoy;
-using Fabric;
 using UnityEngine;
 
 namespace NowhereProphet.AssetPrototypes.Effects

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NowhereProphet.Conflict;
-using NowhereProphet.Conflict.Autonomy;
 using NowhereProphet.Conflict.Commands;
 using UnityEngine;
 using UnityEngine.Serialization;

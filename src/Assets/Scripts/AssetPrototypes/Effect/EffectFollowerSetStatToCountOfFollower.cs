@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EditorGadgets;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using UnityEngine;

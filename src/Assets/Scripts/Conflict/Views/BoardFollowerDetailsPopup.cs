@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NowhereProphet.Views;
-using NowhereProphet.Conflict.Effects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

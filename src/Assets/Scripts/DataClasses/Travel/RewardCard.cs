@@ -2,8 +2,6 @@ using UnityEngine;
 
 using NowhereProphet.Convoy;
 using NowhereProphet.AssetPrototypes;
-using NowhereProphet.Crawler.Data;
-using NowhereProphet.Quest;
 using Nortevik;
 using Nortevik.Localization;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Nowhere;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using NowhereProphet.Convoy;

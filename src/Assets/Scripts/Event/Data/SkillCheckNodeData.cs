@@ -1,7 +1,6 @@
 using NowhereProphet.Conflict;
 using NowhereProphet.Convoy;
 using UnityEngine;
-using Utility;
 
 namespace NowhereProphet.GameEvents.Data
 {

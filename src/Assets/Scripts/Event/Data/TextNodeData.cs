@@ -7,7 +7,6 @@ namespace NowhereProphet.GameEvents.Data
 	using NowhereProphet.Travel;
 	using Nortevik.Localization;
   using UnityEngine;
-	using Utility;
 
 	[System.Serializable]
 	public class TextNodeData : NodeData

@@ -2,7 +2,6 @@ namespace NowhereProphet.GameEvents.Data
 {
 	using NowhereProphet;
 	using UnityEngine;
-	using Utility;
 
 	[System.Serializable]
 	public class TriggerEventNodeData : NodeData

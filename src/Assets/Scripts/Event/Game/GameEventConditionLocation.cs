@@ -2,7 +2,6 @@ using System;
 using NowhereProphet.Convoy;
 using NowhereProphet.Travel;
 using UnityEngine;
-using Utility;
 
 namespace NowhereProphet.GameEvents
 {

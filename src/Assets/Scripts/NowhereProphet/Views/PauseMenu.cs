@@ -1,7 +1,5 @@
 namespace NowhereProphet.Views
 {
-    using Help;
-    using Menu;
     using UnityEngine;
     using UnityEngine.UI;
     using TMPro;

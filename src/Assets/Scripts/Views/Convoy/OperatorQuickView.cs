@@ -6,8 +6,6 @@ using TMPro;
 using Nortevik;
 using Nortevik.Localization;
 using NowhereProphet.AssetPrototypes;
-using NowhereProphet.Core;
-using NowhereProphet.Inputs;
 using NowhereProphet.Conflict.Views;
 using NowhereProphet.Convoy.Views;
 

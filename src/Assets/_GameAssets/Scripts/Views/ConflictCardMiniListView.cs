@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DataModel;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using Nortevik.Stats;

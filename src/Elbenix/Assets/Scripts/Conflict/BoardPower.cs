@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using NowhereProphet.Conflict.Commands;
-using AddressableAssets;
 using NowhereProphet.AssetPrototypes.Effects;
 using NowhereProphet.Conflict.Views;
 using System.Collections.Generic;

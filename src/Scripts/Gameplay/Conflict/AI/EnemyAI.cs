@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Diagnostics;
-using AssetBundles;
-using NowhereProphet.Data;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict.Commands;
 

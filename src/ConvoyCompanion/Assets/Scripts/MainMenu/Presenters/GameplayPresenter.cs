@@ -1,8 +1,6 @@
 using UnityEngine;
 using Nortevik.Localization;
 using NowhereProphet.Conflict.Views;
-using Conversations.Views;
-using Conversations;
 using NowhereProphet.Views;
 using NowhereProphet.AssetPrototypes;
 using Nortevik.Stats;

@@ -5,7 +5,6 @@ using NowhereProphet.Conflict.Commands;
 using NowhereProphet.AssetPrototypes.Effects;
 using UnityEngine;
 using Nortevik.Localization;
-using NWP.Managers;
 
 namespace NowhereProphet.AssetPrototypes
 {

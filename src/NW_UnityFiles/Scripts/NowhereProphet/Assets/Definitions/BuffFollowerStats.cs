@@ -4,7 +4,6 @@ using NowhereProphet.AssetPrototypes.Effects;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using Nortevik.Localization;
-using NWP.Managers;
 
 namespace NowhereProphet.AssetPrototypes
 {

@@ -4,7 +4,6 @@ using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using NowhereProphet.AssetPrototypes.Effects;
 using Nortevik.Localization;
-using NWP.Managers;
 
 namespace NowhereProphet.AssetPrototypes
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using NowhereProphet.Progress;
 using NowhereProphet.Views;
-using NowhereProphet.Events;
 using UnityEngine.EventSystems;
 using Nortevik.Stats;
 using UnityEngine;

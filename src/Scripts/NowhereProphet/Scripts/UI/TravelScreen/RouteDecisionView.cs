@@ -5,8 +5,6 @@ using Nortevik.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
-using static NowhereProphet.Save.GameSave;
-using NowhereProphet.Characters.Operator;
 
 namespace NowhereProphet.Travel.Views
 {

@@ -1,7 +1,7 @@
 using System;
 using Nortevik.Localization;
 using NowhereProphet.GameEvents;
-using NowhereProphet.Travel.Building;
+using static NowhereProphet.Travel.Building;
 
 namespace NowhereProphet.AssetPrototypes
 {

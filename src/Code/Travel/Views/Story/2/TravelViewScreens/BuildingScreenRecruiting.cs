@@ -2,7 +2,6 @@ using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Convoy;
 using NowhereProphet.Convoy.Views;
 using NowhereProphet.Conflict.Views;
-using NowhereProphet.Performance;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using NowhereProphet.AssetPrototypes.Effects;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using UnityEngine;
-using NWP.Managers;
 
 namespace NowhereProphet.AssetPrototypes
 {

@@ -4,7 +4,6 @@ using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Commands;
 using NowhereProphet.AssetPrototypes.Effects;
 using UnityEngine;
-using NWP.Managers;
 
 namespace NowhereProphet.AssetPrototypes
 {
