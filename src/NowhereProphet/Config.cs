@@ -788,6 +788,8 @@ namespace NowhereProphet
 		public const int maxLogEntries = 10;
 		//chance for weather to be anything at all
 		public const float hardWeatherChance = 0.1f;
+		public const int playerSide = Conflict.Side.Player;
+		public const int enemySide = Conflict.Side.Enemy;
 		//flat holdover
 		public const int momentumHoldoverPerRound = 5;
 		public const int maxEnemyLevel = 10;

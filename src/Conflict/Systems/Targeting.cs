@@ -20,7 +20,11 @@ namespace NowhereProphet.Conflict
             Default,
 
             FollowerAttack,
-            FollowerMove
+            FollowerMove,
+
+            Target = Default,
+            Attack = FollowerAttack,
+            Move = FollowerMove
         }
 
         public ViewTargetInfo()

@@ -13,6 +13,8 @@ namespace NowhereProphet
 		public enum FXname
         {
             NONE,
+            None = NONE,
+            none = NONE,
             CARD_DESTROY,
             CARD_TRIGGER_ACTIVE,
             CARD_CHANGE_COST,

@@ -149,7 +149,7 @@ namespace UnityEngine
 
         internal static void Refresh(MonoBehaviour mb)
         {
-            if (mb.destroyed || mb.held || mb.m_GameObject == null || destroying.Contains(mb) || destroying.Contains(mb.m_GameObject)) return;
+            if (mb.destroyed || mb.held || mb.m_GameObject == null || mb.m_GameObject.m_IsPrefabAsset || destroying.Contains(mb) || destroying.Contains(mb.m_GameObject)) return;
             bool active = mb.m_GameObject.activeInHierarchy;
             if (active && !mb.awakeCalled)
             {
@@ -436,20 +436,20 @@ namespace UnityEngine
                 while (queue.Count > 0)
                 {
                     var comp = queue.Dequeue();
-                    if (comp is Transform || !seen.Add(comp) || comp.destroyed) continue;
+                    if (comp is Transform || !seen.Add(comp) || comp.destroyed || (comp.m_GameObject?.m_IsPrefabAsset ?? false)) continue;
                     foreach (var f in Serializer.SerializedFields(comp.GetType()))
                     {
                         if (f.GetValue(comp) != null) continue;
                         var ft = f.FieldType;
                         object value = null;
-                        if (ft == typeof(GameObject)) value = new GameObject(f.Name);
+                        if (ft == typeof(GameObject)) value = new GameObject(f.Name, typeof(RectTransform));
                         else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
                         else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
                         {
                             if (!blanks.TryGetValue(ft, out var blank) || blank.destroyed)
                             {
-                                var go = new GameObject(ft.Name);
+                                var go = new GameObject(ft.Name, typeof(RectTransform));
                                 blank = go.AddComponent(ft);
                                 blanks[ft] = blank;
                                 queue.Enqueue(blank);

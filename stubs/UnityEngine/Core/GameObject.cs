@@ -11,15 +11,22 @@ namespace UnityEngine
         internal Transform m_Transform;
         internal bool m_Active = true;
         internal bool dontDestroyOnLoad;
+        internal readonly bool m_IsPrefabAsset;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] components) : this(name, false)
+        {
+            foreach (var t in components) AddComponent(t);
+        }
+
+        // prefabAsset: part of a prefab loaded by Resources, outside the scene: no lifecycle calls, not found by Find.
+        internal GameObject(string name, bool prefabAsset)
         {
             m_Name = name;
-            EngineHost.RegisterGameObject(this);
+            m_IsPrefabAsset = prefabAsset;
+            if (!prefabAsset) EngineHost.RegisterGameObject(this);
             AttachTransform(new Transform());
-            foreach (var t in components) AddComponent(t);
         }
 
         internal void AttachTransform(Transform t)
@@ -59,7 +66,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             components.Add(c);
-            EngineHost.ComponentAdded(c);
+            if (!m_IsPrefabAsset) EngineHost.ComponentAdded(c);
             return c;
         }
 

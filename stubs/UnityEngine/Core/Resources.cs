@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (Unity engine): loads the repo's Resources/ folder; JSON files become ScriptableObjects, text files TextAssets, media files blank placeholders.
+// Stand-in for UnityEngine.Resources (Unity engine): loads the repo's Resources/ folder; JSON files become prefabs (with "m_Components") or ScriptableObjects, text files TextAssets, media files blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +13,7 @@ namespace UnityEngine
         static readonly string[] imageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp", ".exr", ".tif", ".tiff" };
         static readonly string[] audioExt = { ".ogg", ".wav", ".mp3", ".aif", ".aiff" };
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        static readonly Dictionary<string, Type> typeByName = new Dictionary<string, Type>();
+        static readonly Dictionary<(string, Type), Type> typeByName = new Dictionary<(string, Type), Type>();
 
         internal static void ClearCache() => cache.Clear();
 
@@ -102,13 +102,13 @@ namespace UnityEngine
         {
             string ext = Path.GetExtension(file).ToLowerInvariant();
             string name = Path.GetFileNameWithoutExtension(file);
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) return null;
-
-            if (ext == ".json" && (type == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(type)))
+            bool prefabType = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            if (ext == ".json" && type != typeof(TextAsset))
             {
-                var so = LoadScriptable(file, type, name);
-                if (so != null || type != typeof(Object)) return so;
+                var asset = LoadJson(file, type, name);
+                if (asset != null || prefabType || typeof(ScriptableObject).IsAssignableFrom(type)) return asset;
             }
+            if (prefabType) return null;
             if (HasExt(file, textExt) && type.IsAssignableFrom(typeof(TextAsset)))
                 return Cached(file, typeof(TextAsset), () => new TextAsset(File.ReadAllBytes(file)) { name = name });
             if (type == typeof(Object))
@@ -170,37 +170,108 @@ namespace UnityEngine
             catch (IOException) { return (0, 0); }
         }
 
-        static ScriptableObject LoadScriptable(string file, Type asked, string name)
+        // A prefab ("m_Components" present), or the object "m_Script" names (ScriptableObject or any other asset class), or a ScriptableObject of the asked type.
+        static Object LoadJson(string file, Type asked, string name)
         {
             JObject json;
             try { json = JObject.Parse(File.ReadAllText(file)); }
             catch (Exception e) { Debug.LogError($"Resources: cannot parse {file}: {e.Message}"); return null; }
+            bool prefabType = asked == typeof(GameObject) || typeof(Component).IsAssignableFrom(asked);
+            if (json["m_Components"] is JArray)
+            {
+                if (!prefabType && asked != typeof(Object)) return null;
+                var root = LoadPrefab(file, json, name);
+                return asked == typeof(Object) || asked == typeof(GameObject) ? root : root.GetComponent(asked);
+            }
+            if (prefabType) return null;
             Type type = asked;
             if (json.TryGetValue("m_Script", out var script) && script.Type == JTokenType.String)
             {
-                type = FindType((string)script);
-                if (type == null) { Debug.LogError($"Resources: {file}: no ScriptableObject class named '{script}'"); return null; }
+                type = FindType((string)script, typeof(Object));
+                if (type == null) { Debug.LogError($"Resources: {file}: no asset class named '{script}'"); return null; }
             }
-            if (type == typeof(Object) || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type) || !asked.IsAssignableFrom(type)) return null;
+            else if (!typeof(ScriptableObject).IsAssignableFrom(asked)) return null;
+            if (type == typeof(Object) || type.IsAbstract || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || !asked.IsAssignableFrom(type)) return null;
             var key = file + "|" + type.FullName;
-            if (cache.TryGetValue(key, out var hit) && hit) return (ScriptableObject)hit;
-            var so = ScriptableObject.CreateRaw(type);
-            so.name = name;
-            cache[key] = so;
-            Serializer.ReadInto(so, json, (path, t) => Load(path, t));
-            EngineHost.Call(so, "OnEnable");
-            return so;
+            if (cache.TryGetValue(key, out var hit) && hit) return hit;
+            Object o;
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) o = ScriptableObject.CreateRaw(type);
+            else
+            {
+                try { o = (Object)Activator.CreateInstance(type, true); }
+                catch (MissingMethodException) { Debug.LogError($"Resources: {file}: '{type.Name}' has no parameterless constructor"); return null; }
+            }
+            o.name = name;
+            cache[key] = o;
+            Serializer.ReadInto(o, json, (path, t) => Resolve(null, path, t));
+            if (o is ScriptableObject) EngineHost.Call(o, "OnEnable");
+            return o;
         }
 
-        static Type FindType(string name)
+        // A prefab asset: a hierarchy outside the scene (no lifecycle calls); Instantiate copies it into the scene.
+        static GameObject LoadPrefab(string file, JObject json, string name)
         {
-            if (typeByName.TryGetValue(name, out var t)) return t;
+            var key = file + "|" + typeof(GameObject).FullName;
+            if (cache.TryGetValue(key, out var hit) && hit) return (GameObject)hit;
+            var fields = new List<(Component, JObject)>();
+            var root = BuildPrefabObject(file, json, name, null, fields);
+            cache[key] = root;
+            foreach (var (c, data) in fields)
+            {
+                Func<string, Type, Object> resolve = (path, t) => Resolve(root, path, t);
+                Serializer.ReadInto(c, data, resolve);
+                Serializer.ReadStubProperties(c, data, resolve);
+                if (c is Behaviour b && data["m_Enabled"] is JValue en && en.Type == JTokenType.Boolean) b.m_Enabled = (bool)en;
+            }
+            return root;
+        }
+
+        static GameObject BuildPrefabObject(string file, JObject json, string name, Transform parent, List<(Component, JObject)> fields)
+        {
+            var go = new GameObject(json["m_Name"] is JValue n && n.Type == JTokenType.String ? (string)n : name, true);
+            if (json["m_IsActive"] is JValue active && active.Type == JTokenType.Boolean) go.m_Active = (bool)active;
+            if (parent != null) { go.m_Transform.m_Parent = parent; parent.children.Add(go.m_Transform); }
+            var claimed = new HashSet<Component>();
+            foreach (var token in json["m_Components"] as JArray ?? new JArray())
+            {
+                var script = token is JObject d && d["m_Script"] is JValue s && s.Type == JTokenType.String ? (string)s : null;
+                var type = script == null ? null : FindType(script, typeof(Component));
+                if (type == null) { Debug.LogError($"Resources: {file}: '{go.name}' has a component with no known \"m_Script\" ({script})"); continue; }
+                var c = go.components.FirstOrDefault(x => x.GetType() == type && !claimed.Contains(x)) ?? go.AddComponent(type);
+                if (c == null) continue;
+                claimed.Add(c);
+                fields.Add((c, (JObject)token));
+            }
+            foreach (var child in (json["m_Children"] as JArray ?? new JArray()).OfType<JObject>())
+                BuildPrefabObject(file, child, "GameObject", go.m_Transform, fields);
+            return go;
+        }
+
+        // A field's value: an asset path, or {"m_Ref": "Child/Path:TypeName"} for an object inside the prefab being loaded.
+        static Object Resolve(GameObject root, string path, Type t)
+        {
+            if (!path.StartsWith(Serializer.RefPrefix)) return Load(path, t);
+            if (root == null) return null;
+            var r = path.Substring(Serializer.RefPrefix.Length);
+            int colon = r.LastIndexOf(':');
+            string goPath = colon >= 0 ? r.Substring(0, colon) : r, typeName = colon >= 0 ? r.Substring(colon + 1) : null;
+            var tr = root.m_Transform.Find(goPath);
+            if (tr == null) { Debug.LogWarning($"Resources: prefab '{root.name}' has no object at '{goPath}'"); return null; }
+            var go = tr.m_GameObject;
+            if (typeName == null && !typeof(Component).IsAssignableFrom(t)) return t.IsInstanceOfType(go) ? go : null;
+            var c = typeName == null ? go.GetComponent(t) : go.components.FirstOrDefault(x => !x.destroyed && (x.GetType().Name == typeName || x.GetType().FullName == typeName));
+            return t.IsInstanceOfType(c) ? c : null;
+        }
+
+        static Type FindType(string name, Type baseType)
+        {
+            if (typeByName.TryGetValue((name, baseType), out var t)) return t;
             var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
             {
                 try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
-            }).Where(x => typeof(ScriptableObject).IsAssignableFrom(x) && !x.IsAbstract);
+            }).Where(x => baseType.IsAssignableFrom(x) && !x.IsAbstract);
             t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name);
-            if (t != null) typeByName[name] = t;
+            if (t != null) typeByName[(name, baseType)] = t;
             return t;
         }
     }

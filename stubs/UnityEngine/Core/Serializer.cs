@@ -15,6 +15,7 @@ namespace UnityEngine
         const int MaxDepth = 8;
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         internal static readonly Assembly StubAssembly = typeof(Object).Assembly;
+        internal const string RefPrefix = "m_Ref:";
 
         static bool IsCoreBase(Type t) => t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)
             || t == typeof(ScriptableObject) || t == typeof(object) || t == typeof(ValueType);
@@ -94,6 +95,21 @@ namespace UnityEngine
             }
         }
 
+        // Stand-in components keep their state behind public properties: set the ones the JSON names.
+        internal static void ReadStubProperties(object target, JObject json, Func<string, Type, Object> resolve)
+        {
+            var t = target.GetType();
+            if (t.Assembly != StubAssembly) return;
+            foreach (var prop in json.Properties())
+            {
+                var p = t.GetProperties(BindingFlags.Instance | BindingFlags.Public)
+                    .FirstOrDefault(x => x.Name == prop.Name && x.GetSetMethod() != null && x.GetIndexParameters().Length == 0);
+                if (p == null) continue;
+                try { p.SetValue(target, Convert(prop.Value, p.PropertyType, resolve, 1)); }
+                catch (Exception e) { Debug.LogWarning($"JSON: property '{p.Name}' of {t.Name}: {(e.InnerException ?? e).Message}"); }
+            }
+        }
+
         // What Unity puts in a serialized field that has no data: empty containers and blank serializable objects.
         static object EmptyValue(Type t)
         {
@@ -108,6 +124,7 @@ namespace UnityEngine
         {
             if (typeof(Object).IsAssignableFrom(t))
             {
+                if (resolve != null && token is JObject r && r["m_Ref"] is JValue rv && rv.Type == JTokenType.String) return resolve(RefPrefix + (string)rv, t);
                 if (resolve == null || token.Type != JTokenType.String) return null;
                 var path = (string)token;
                 return string.IsNullOrEmpty(path) ? null : resolve(path, t);

@@ -80,7 +80,7 @@ namespace NowhereProphet.Conflict.Views
             return card;
         }
 
-        public void SetCard(Card card, int side)
+        public void SetCard(Card card, int side = Side.Player)
         {
             BoardCard boardCard = new BoardCard(card, side, card.deckType);
             SetCard(null, boardCard);

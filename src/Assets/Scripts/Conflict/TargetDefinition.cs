@@ -21,6 +21,7 @@ namespace NowhereProphet.Conflict
     public enum TargetSide
     {
       None = 0,
+      Neither = None,
       Self = 1,
       Enemy = 2,
       Both = 3

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Utility = Nortevik.Utility;
 
 namespace NowhereProphet
 {

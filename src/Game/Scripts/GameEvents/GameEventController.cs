@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using NowhereProphet.GameEvents.Data;
+using NowhereProphet.GameEvents.Views;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using NowhereProphet.Save;

@@ -123,6 +123,7 @@ namespace NowhereProphet.AssetPrototypes
             public enum NodeType
             {
                 Fixed = 0,
+                FixedLocation = Fixed,
                 Milestone = 1,
                 Stronghold = 2,
             }

@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using NowhereProphet.Conflict.Views;
 using NowhereProphet.Travel;
 using NowhereProphet.Views;

@@ -314,7 +314,7 @@ namespace NowhereProphet.Convoy.Views {
         }
 
         void UpdateDeck() {
-            var cards = ConvoyHolder.Instance.GetConvoyCards( ConflictOwner.Player );
+            var cards = ConvoyHolder.Instance.GetConvoyCards( Conflict.Side.Player );
             currentDeckSize = cards.Count;
             miniCardView.ShowDeck( cards );
             deckHeader.text = LocaStrings.convoyDeck + " (" + currentDeckSize + " / " + Config.GetMaxConvoyDeckSize() + ")";

@@ -706,7 +706,7 @@ namespace NowhereProphet.Travel
             }
             else
             {
-                roadView.MarkTravellableNodeViews(node);
+                roadView.MarkTravellableNodeViews(node, true);
             }
 
             if (data.CurrentRoute.HasReachedEndOfRoute())

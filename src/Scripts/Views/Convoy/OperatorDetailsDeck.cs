@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -15,6 +15,14 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 			return BooleanListCompare( tmpList, listCompareMethod );
 		}
 
+		public static bool ListToSingleBoolCompare( IEnumerable<bool> boolList, ListCompareMethod compareMethod ) {
+			return BooleanListCompare( boolList, compareMethod );
+		}
+
+		public static bool ListToSingleBoolCompare( IEnumerable<int> intList, int refValue, CompareMethod directCompareMethod ) {
+			return ListToSingleBoolCompare( intList, refValue, directCompareMethod, ListCompareMethod.And );
+		}
+
 		public static bool ListToSingleBoolCompare( IEnumerable<int> intList, int refValue, CompareMethod directCompareMethod, ListCompareMethod listCompareMethod ) {
 			IEnumerable<Boolean> tmpList = intList.Select( x => Compare( x, refValue, directCompareMethod ) );
 			return BooleanListCompare( tmpList, listCompareMethod );
@@ -23,6 +31,10 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 		public static bool ListToSingleBoolCompare( IEnumerable<float> floatList, float refValue, CompareMethod directCompareMethod, ListCompareMethod listCompareMethod ) {
 			IEnumerable<Boolean> tmpList = floatList.Select( x => Compare( x, refValue, directCompareMethod ) );
 			return BooleanListCompare( tmpList, listCompareMethod );
+		}
+
+		public static bool BooleanListCompare( IEnumerable<bool> booleanList ) {
+			return BooleanListCompare( booleanList, ListCompareMethod.And );
 		}
 
 		public static bool BooleanListCompare( IEnumerable<bool> booleanList, ListCompareMethod listCompareMethod ) {

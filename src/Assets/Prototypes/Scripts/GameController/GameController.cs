@@ -6,6 +6,7 @@ using NowhereProphet.Save;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using NowhereProphet.Views;
+using Nortevik.ScriptableObjectDatabase;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +17,7 @@ using LoadoutClassData = NowhereProphet.AssetPrototypes.LoadoutClassData;
 using LoadoutClassDatabase = NowhereProphet.AssetPrototypes.LoadoutClassDatabase;
 using LoadoutConvoyData = NowhereProphet.AssetPrototypes.LoadoutConvoyData;
 using LoadoutConvoyDatabase = NowhereProphet.AssetPrototypes.LoadoutConvoyDatabase;
-using Stats = NowhereProphet.Nortevik.Stats;
+using Stats = Nortevik.Stats;
 
 namespace NowhereProphet
 {
@@ -253,7 +254,7 @@ namespace NowhereProphet
                 UploadScore(rawScore);
             
             SoundManager.PlaySfx(completedGame ? "GameOverWin" : "GameOverLose");
-            ScreenManager.TriggerShowScreen();
+            ScreenManager.TriggerFadeToBlack();
             Invoke("DoEndGameDelayed", 0.5f);
         }
 

@@ -12,7 +12,7 @@ namespace NowhereProphet.Travel
     {
         public enum Type
         {
-            Valuable, Equipment, StatChange, Follower, FollowerLoss
+            Valuable, Equipment, StatChange, Follower, FollowerLoss, Valuables
         }
 
         public Type type;

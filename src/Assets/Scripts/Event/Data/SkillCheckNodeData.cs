@@ -74,7 +74,9 @@ namespace NowhereProphet.GameEvents.Data
 			Easy,
 			Normal,
 			Hard,
-			Impossible
+			Impossible,
+			Trivial = None,
+			Medium = Normal
 		}
 	}
 }

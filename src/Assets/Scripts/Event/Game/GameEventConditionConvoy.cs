@@ -76,6 +76,7 @@ namespace NowhereProphet.GameEvents
 		{
 			Easy = 1,
 			Normal = 2,
+			Medium = Normal,
 			Hard = 3
 		}
 	}

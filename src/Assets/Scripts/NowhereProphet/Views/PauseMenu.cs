@@ -1,3 +1,4 @@
+using NowhereProphet.Help;
 namespace NowhereProphet.Views
 {
     using UnityEngine;

@@ -1,3 +1,4 @@
+using NowhereProphet;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using csDelaunay;
 using UnityEngine;
 
 namespace NowhereProphet.Travel.RouteGeneration

@@ -121,7 +121,7 @@ namespace NowhereProphet.Travel.Views
 
          public void UpdateTravelled()
          {
-             if(road.currentDirection == RouteRoad.DirectionType.NtoS)
+             if(road.currentDirection == RouteRoad.Direction.EndToStart)
              {
                  lineRenderer.UVRect = new Rect(new Vector2(0.5f + road.GetCompletionPercentage() * 0.5f, 0.5f), new Vector2(-0.5f, 1f));
              }

@@ -1,3 +1,5 @@
+using NowhereProphet.Conflict;
+using NowhereProphet.Conflict.Views;
 using UnityEngine;
 using NowhereProphet.Cards;
 using NowhereProphet.AssetPrototypes;

@@ -1,3 +1,5 @@
+using NowhereProphet.Conflict;
+using NowhereProphet.Conflict.Views;
 using System;
 using TMPro;
 using UnityEngine;

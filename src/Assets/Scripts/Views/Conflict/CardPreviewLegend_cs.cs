@@ -1,3 +1,6 @@
+using NowhereProphet;
+using NowhereProphet.Conflict;
+using NowhereProphet.Conflict.Views;
 using System;
 using System.Text;
 using TMPro;

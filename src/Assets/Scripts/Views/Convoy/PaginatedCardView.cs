@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using UnityEngine;
 using System;
 using Nortevik.Localization;
@@ -83,9 +84,9 @@ namespace NowhereProphet.Convoy.Views
                         CardFollower fb = b as CardFollower;
                         if (fa.primaryFaction != fb.primaryFaction)
                         {
-                            if (fa.primaryFaction == Follower.Faction.None)
+                            if (fa.primaryFaction == Faction.None)
                                 return 1; // B first
-                            else if (fb.primaryFaction == Follower.Faction.None)
+                            else if (fb.primaryFaction == Faction.None)
                                 return -1; // A first
                             return fa.primaryFaction.CompareTo(fb.primaryFaction);
                         }

@@ -5,7 +5,7 @@ namespace NowhereProphet.Convoy.Views
 {
     public class PaginatedCardViewInteractive : PaginatedCardView
     {
-        protected override void InitView(NowhereProphet.Conflict.Views.CardViewButton view)
+        protected override void InitView(NowhereProphet.Cards.CardViewButton view)
         {
             base.InitView(view);
             view.onCardClicked += HandleOnCardClicked;
@@ -37,18 +37,18 @@ namespace NowhereProphet.Convoy.Views
             }
         }
 
-        public event System.Action<NowhereProphet.Conflict.Views.CardViewButton> onCardSelected;
+        public event System.Action<NowhereProphet.Cards.CardViewButton> onCardSelected;
 
-        private NowhereProphet.Conflict.Views.CardViewButton selectedCard;
+        private NowhereProphet.Cards.CardViewButton selectedCard;
 
-        private void HandleOnCardClicked(NowhereProphet.Conflict.Views.CardViewButton view, PointerEventData eventData)
+        private void HandleOnCardClicked(NowhereProphet.Cards.CardViewButton view, PointerEventData eventData)
         {
             if (selectedCard == view || isBusy || !interactable) return;
 
             SetSelectedCard(view);
         }
 
-        private void SetSelectedCard(NowhereProphet.Conflict.Views.CardViewButton view) 
+        private void SetSelectedCard(NowhereProphet.Cards.CardViewButton view) 
         {
             if (selectedCard != null)
             {
@@ -69,7 +69,7 @@ namespace NowhereProphet.Convoy.Views
             }
         }
 
-        public NowhereProphet.Conflict.Views.CardViewButton GetSelectedCardView()
+        public NowhereProphet.Cards.CardViewButton GetSelectedCardView()
         {
             return selectedCard;
         }

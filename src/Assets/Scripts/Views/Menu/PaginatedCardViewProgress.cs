@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

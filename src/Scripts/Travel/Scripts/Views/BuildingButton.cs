@@ -52,7 +52,7 @@ namespace NowhereProphet.Travel.Views
             button.colors = colors;
 
             // Set icon
-            if (LinkedObject.iconType != Config.BuildingIconType.standard)
+            if (LinkedObject.iconType != Building.IconType.None)
             {
                 icon.sprite = SpriteDirectory.GetSpriteForBuildingIconType(LinkedObject.iconType);
             }

@@ -21,6 +21,7 @@ namespace NowhereProphet
     public enum CardTag
     {
         NONE = 0,
+        None = NONE,
         ATTACK = 1,
         ARMOR = 2,
         SHOCK = 3,
@@ -38,12 +39,15 @@ namespace NowhereProphet
     {
         Easy = 0,
         Normal = 1,
+        Medium = Normal,
         Hard = 2
     }
 
     [System.Flags]
     public enum Faction
     {
+        None = 0,
+        Null = None,
         Beast = (1 << 0), // 1
         Bandit = (1 << 1), // 2
         Hilltribe = (1 << 2), // 4
@@ -99,6 +103,8 @@ namespace NowhereProphet
 
     public enum Rarity
     {
+        None = 0,
+        Null = None,
         Common = 1,
         Rare = 3,
         Legendary = 4,
@@ -134,6 +140,7 @@ namespace NowhereProphet
         Believer = 9,
         Scholar = 10,
         OperatorHealth = 11,
-        FollowerWounds = 12
+        FollowerWounds = 12,
+        SpecialEquipment = 13
     }
 }

@@ -167,7 +167,7 @@ namespace NowhereProphet.Convoy.Views
                 }; 
 
                 buffMiniList.ShowPower(null);
-                buffMiniList.ShowBuffs(boardBuffs);
+                buffMiniList.ShowBuffs(boardBuffs, 0, 0);
                 buffMiniList.UpdateVisibility();
             }
             else

@@ -29,6 +29,7 @@ namespace NowhereProphet.AssetPrototypes
 			OnTrigger,
 			OnTurnEnd,
 			None,
+			InBattle,
 		}
 
 		public enum Source {

@@ -49,14 +49,16 @@ namespace NowhereProphet.Conflict
     {
         Convoy = 1,
         Leader = 2,
-        Both = 3
+        Both = 3,
+        Explore = Leader
     }
 
     public enum EnemyType
     {
         Normal = 0,
         Elite = 1,
-        Boss = 2
+        Boss = 2,
+        Fortified = 3
     }
 
     public struct ConflictGridConfig
@@ -82,6 +84,7 @@ namespace NowhereProphet.Conflict
     [System.Flags]
     public enum Keywords
     {
+        None = 0,
         Taunt = (1 << 0), // 1
         Charge = (1 << 1), // 2
         Stealth = (1 << 2), // 4
@@ -97,6 +100,12 @@ namespace NowhereProphet.Conflict
         Rage = (1 << 12), //4096
         Cover = (1 << 13),
         Strain = (1 << 14),
+        AbilityDelayed = (1 << 15),
+        Note = (1 << 16),
+        Dying = (1 << 17),
+        Preview = (1 << 18),
+        NoTrauma = (1 << 19),
+        Unobtainable = (1 << 20),
     };
 
     public static class Side
@@ -127,7 +136,8 @@ public enum TargetPattern : byte
     FirstOpposingTargetOrLeader,
     BothGridRows,
     FollowingTargets,
-    FollowingTargetsAndLeader
+    FollowingTargetsAndLeader,
+    NeighbourAnyDirection = GridNeighbors
 }
 
 namespace NowhereProphet.Conflict

@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Convoy;
 using NowhereProphet.Convoy.Views;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using NowhereProphet.Conflict.Commands;
 using NowhereProphet.Convoy;
+using NowhereProphet.Convoy.Views;
 using NowhereProphet.Menu;
 using Nortevik.Stats;
 using TMPro;

@@ -1,3 +1,4 @@
+using NowhereProphet.Cards;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Views;
 using NowhereProphet.FX;

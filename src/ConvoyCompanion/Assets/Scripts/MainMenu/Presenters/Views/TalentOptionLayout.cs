@@ -1,3 +1,4 @@
+using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using NowhereProphet.Views;
 using System;

@@ -10,6 +10,11 @@ namespace NowhereProphet.AssetPrototypes
 {
 	public abstract class Card : LinkableAsset
 	{
+		public static class UnitType
+		{
+			public const NowhereProphet.Conflict.UnitType UNITTYPE_NONE = 0;
+		}
+
 		[LocalizerKey(1)]
 		public string displayName;
 

@@ -5,6 +5,7 @@ namespace NowhereProphet.AssetPrototypes.Effects
     public enum CompareMethod
     {
         EqualTo = 0,
+        Equal = EqualTo,
         GreaterThan = 1,
         LessThan = 2,
         GreaterOrEqualTo = 3,

@@ -24,6 +24,7 @@ namespace NowhereProphet.GameEvents
         Fluff = 3,
         Encounter = 4,
         Reward = 5,
-        Scripted = 6
+        Scripted = 6,
+        RegularEvent
     }
 }

@@ -23,6 +23,7 @@ namespace NowhereProphet.Travel
     public enum RouteNodeType
     {
         None = 0,
+        Basic = None,
         Fortification = 1,
         Loot = 2,
         Food = 3,
@@ -44,6 +45,7 @@ namespace NowhereProphet.Travel
         Heal = 3,
         Teacher = 4,
         Recruiting = 5,
-        Stronghold = 6
+        Stronghold = 6,
+        None
     }
 }

@@ -23,6 +23,7 @@ namespace NowhereProphet.Convoy
 
     public enum FollowerType
     {
+        Cat = 0,
         Human = (1 << 0), // 1
         Beast = (1 << 1), // 2
         Drone = (1 << 2), // 4
@@ -34,7 +35,8 @@ namespace NowhereProphet.Convoy
     {
         Undefined = 0,
         Male = 1,
-        Female = 2
+        Female = 2,
+        Shared = 3
     }
 
     [System.Flags]
@@ -50,6 +52,7 @@ namespace NowhereProphet.Convoy
     public enum FollowerMindset
     {
         None = 0,
+        Null = None,
         Believer = (1 << 0), // 1
         Scholar = (1 << 1), // 2
         Altruist = (1 << 2) // 4

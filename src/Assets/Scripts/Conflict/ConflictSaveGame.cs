@@ -1,0 +1,28 @@
+namespace NowhereProphet.Conflict
+{
+    // Save game of a running conflict. The conflict's state lives in ConflictData's raw data and is written as its serialized state.
+    public class ConflictSaveGame : ISaveGame
+    {
+        public ConflictSaveGame()
+        {
+            encrypt = false;
+        }
+
+        public ConflictSaveGame(ConflictData data) : this()
+        {
+            saveObject = data;
+        }
+
+        protected override void Serialize()
+        {
+            ConflictData data = saveObject as ConflictData;
+            if (data != null) decrypted = data.GetSerializedState();
+        }
+
+        protected override void Deserialize()
+        {
+            ConflictData data = saveObject as ConflictData;
+            if (data != null) data.DeserializeState(decrypted);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NowhereProphet
+{
+    public static class DifficultyLevel
+    {
+        public const Difficulty Normal = Difficulty.Normal;
+    }
+}

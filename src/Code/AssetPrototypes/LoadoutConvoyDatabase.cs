@@ -1,0 +1,6 @@
+namespace NowhereProphet.AssetPrototypes
+{
+	public class LoadoutConvoyDatabase : LoadoutDatabase<LoadoutConvoyData>
+	{
+	}
+}

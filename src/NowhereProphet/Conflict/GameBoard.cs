@@ -1,0 +1,7 @@
+namespace NowhereProphet.Conflict
+{
+	public static class GameBoard
+	{
+		public const int PLAYER_SIDE = Side.Player;
+	}
+}

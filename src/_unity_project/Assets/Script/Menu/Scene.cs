@@ -1,0 +1,7 @@
+namespace NowhereProphet.Views
+{
+	public enum Scene
+	{
+		Map = 2
+	}
+}
