@@ -11,9 +11,9 @@ public static class Program
     // What each scene index holds, from the game's own LoadScene calls: the objects and their start classes.
     static readonly (int index, string name, string[][] objects)[] Scenes =
     {
-        (0, "IntroVideo", new[] { new[] { "IntroVideoController" } }),
-        (1, "Menu", new[] { new[] { "MenuController" } }),
-        (2, "Game", new[] { new[] { "GameController", "GameStateMachine", "ConflictController", "CommandHandler", "EnemyAI", "TravelController", "GameEventController" } }),
+        (0, "IntroVideo", new[] { new[] { "IntroVideoController" }, new[] { "TooltipManager" } }),
+        (1, "Menu", new[] { new[] { "MenuController" }, new[] { "ScreenManager" }, new[] { "TooltipManager" } }),
+        (2, "Game", new[] { new[] { "GameController", "GameStateMachine", "ConflictController", "CommandHandler", "EnemyAI", "TravelController", "GameEventController" }, new[] { "ConvoyHolder" }, new[] { "ScreenManager" }, new[] { "TooltipManager" } }),
         (3, "EndScreen", new[] { new[] { "EndScreenController" } }),
         (5, "ErrorScreen", new[] { new[] { "ErrorScreenController" } }),
         (6, "FirstPlayWarning", new[] { new[] { "WarningScreenController" } }),

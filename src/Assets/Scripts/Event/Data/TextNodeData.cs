@@ -252,7 +252,7 @@ namespace NowhereProphet.GameEvents.Data
 			{
 				if (conditionSpecial.checkTempFollower)
 				{
-					if (conditionSpecial.tempFollowerFaction != Faction.Null)
+					if (conditionSpecial.tempFollowerFaction != Faction.None)
 					{
 						sb.Append(LocaStrings.FollowerFaction(conditionSpecial.tempFollowerFaction));
 					}

@@ -47,7 +47,6 @@ namespace NowhereProphet
     public enum Faction
     {
         None = 0,
-        Null = None,
         Beast = (1 << 0), // 1
         Bandit = (1 << 1), // 2
         Hilltribe = (1 << 2), // 4
