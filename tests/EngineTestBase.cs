@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Nortevik.ScriptableObjectDatabase;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +14,24 @@ namespace NowhereProphet.Tests
     {
         readonly string data;
 
+        // The repo's Resources/ folder, as the stand-in's Resources.Load finds it.
+        static EngineTestBase()
+        {
+            if (Environment.GetEnvironmentVariable("NWP_RESOURCES") != null) return;
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "Resources"))) dir = dir.Parent;
+            Environment.SetEnvironmentVariable("NWP_RESOURCES", Path.Combine(dir.FullName, "Resources"));
+        }
+
         protected EngineTestBase()
         {
             data = Path.Combine(Path.GetTempPath(), "nwp-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("NWP_DATA_PATH", data);
             EngineHost.Reset();
+            // The game's asset caches outlive a scene, as in Unity; a test starts with none.
+            typeof(DatabaseFactory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            NowhereProphet.ResourceManager.Clear();
         }
 
         public void Dispose()

@@ -12,6 +12,7 @@ namespace JsonFx.Json
     // JsonFx writes and reads public instance fields and public properties that have a getter and a setter,
     // skips [JsonIgnore] (and here also [NonSerialized]), writes enums by name, and replaces (never merges into) existing values.
     // Members declared by UnityEngine types are limited to their public fields (x, y, r, g...), plus Object.name.
+    // An object whose type is not the member's declared type carries a type hint, as JsonFx's TypeHintName does.
     internal class JsonFxRules : DefaultContractResolver
     {
         internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
@@ -19,6 +20,7 @@ namespace JsonFx.Json
             ContractResolver = new JsonFxRules(),
             Converters = { new StringEnumConverter() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            TypeNameHandling = TypeNameHandling.Auto,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             EqualityComparer = new SameObject(),
         };

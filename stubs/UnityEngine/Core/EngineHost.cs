@@ -23,6 +23,8 @@ namespace UnityEngine
         static readonly Dictionary<int, SceneEntry> scenes = new Dictionary<int, SceneEntry>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly Dictionary<Type, Component> blanks = new Dictionary<Type, Component>();
+        static readonly HashSet<Type> startClasses = new HashSet<Type>();
+        static readonly HashSet<(Type, string)> unsetFields = new HashSet<(Type, string)>();
         static readonly List<Component> held = new List<Component>();
         static readonly HashSet<Object> destroying = new HashSet<Object>();
         static int holdDepth;
@@ -35,6 +37,12 @@ namespace UnityEngine
         public static bool QuitRequested { get; private set; }
 
         public static void RegisterScene(int buildIndex, string name, Action build) => scenes[buildIndex] = new SceneEntry { name = name, build = build };
+
+        // Classes that only the scene holding them has (a scene's controllers): a field of such a type in another scene stays unset.
+        public static void RegisterStartClasses(params Type[] types) => startClasses.UnionWith(types);
+
+        // A serialized field that the scenes leave empty (an optional element the views check for null).
+        public static void RegisterUnsetField(Type type, string field) => unsetFields.Add((type, field));
         public static void ClearScenes() => scenes.Clear();
 
         public static bool Frame()
@@ -424,6 +432,14 @@ namespace UnityEngine
             finally { EndHold(); }
         }
 
+        // A blank UI object, under a parent of its own on a canvas, as scene elements are.
+        static GameObject Blank(string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(new GameObject(name + " (parent)", typeof(Canvas)).transform, false);
+            return go;
+        }
+
         public static void FillUnsetFields(GameObject root) => FillUnsetFields(root.GetComponentsInChildren<Component>(true));
 
         public static void FillUnsetFields(IEnumerable<Component> components)
@@ -439,20 +455,26 @@ namespace UnityEngine
                     if (comp is Transform || !seen.Add(comp) || comp.destroyed || (comp.m_GameObject?.m_IsPrefabAsset ?? false)) continue;
                     foreach (var f in Serializer.SerializedFields(comp.GetType()))
                     {
-                        if (f.GetValue(comp) != null) continue;
+                        if (f.GetValue(comp) != null || unsetFields.Contains((f.DeclaringType, f.Name)) || unsetFields.Contains((comp.GetType(), f.Name))) continue;
                         var ft = f.FieldType;
                         object value = null;
-                        if (ft == typeof(GameObject)) value = new GameObject(f.Name, typeof(RectTransform));
+                        if (ft == typeof(GameObject)) value = Blank(f.Name);
+                        else if (ft == typeof(Transform) || ft == typeof(RectTransform)) value = Blank(f.Name).transform;
                         else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+                        else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && !ft.IsAbstract
+                                 && (ft.IsSerializable || ft == typeof(AnimationCurve) || ft == typeof(Gradient)) && ft.GetConstructor(Type.EmptyTypes) != null)
+                            value = Activator.CreateInstance(ft); // a serializable class field is never null in a loaded scene
                         else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
                         {
                             if (!blanks.TryGetValue(ft, out var blank) || blank.destroyed)
+                                blank = blanks[ft] = gameObjects.Where(g => !g.destroyed && !g.m_IsPrefabAsset).SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType() == ft);
+                            if (blank == null && !startClasses.Contains(ft))
                             {
-                                var go = new GameObject(ft.Name, typeof(RectTransform));
+                                var go = Blank(ft.Name);
                                 blank = go.AddComponent(ft);
                                 blanks[ft] = blank;
-                                queue.Enqueue(blank);
+                                foreach (var added in go.GetComponents<Component>()) queue.Enqueue(added);
                             }
                             value = blank;
                         }

@@ -12,6 +12,8 @@ namespace NowhereProphet.Conflict.Commands {
     }
 
     protected override void ChangeState(ConflictData data, CommandList commands) {
+      // the conflict screen builds its views as it is shown; the hands are dealt after that
+      commands.AddCommand(new CommandWait(0.3f));
       commands.AddCommand(new ActionSuppressTriggers(true));
       for (int side = 0; side < 2; side++) {
         Leader leader = data.GetLeader(side);

@@ -5,12 +5,12 @@ using Nortevik.Localization;
 using UnityEngine;
 
 namespace NowhereProphet.GameEvents {
-    // Builds the description of a text node: the text's replacement number i fills the placeholder #name{i}#.
+    // Builds the description of a text node: the first replacement fills the placeholder #name#, replacement i > 0 fills #name{i}#.
     public class GameEventTextBuilder : MonoBehaviour {
         public string BuildText(TextNodeData nodeData, GameEventControllerData data) {
             if (nodeData.TextReplacements != null) {
                 for (int i = 0; i < nodeData.TextReplacements.Length; i++) {
-                    Localizer.SetReplacement("name" + i, GetReplacement(nodeData.TextReplacements[i], data));
+                    Localizer.SetReplacement(i == 0 ? "name" : "name" + i, GetReplacement(nodeData.TextReplacements[i], data));
                 }
             }
 

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using Nortevik.ScriptableObjectDatabase;
+using NowhereProphet.AssetPrototypes;
+using NowhereProphet.Conflict;
+using NowhereProphet.Convoy;
+using NowhereProphet.GameEvents;
+using NowhereProphet.GameEvents.Data;
+using NowhereProphet.GameEvents.Views;
+using NowhereProphet.StateMachine;
+using NowhereProphet.Travel;
+using UnityEngine;
+using Xunit;
+
+namespace NowhereProphet.Tests
+{
+    public class GameEventTests : EngineTestBase
+    {
+        GameEventController events;
+        GameEventView view;
+        ConvoyHolder convoy;
+        readonly List<GameStateCommand> commands = new List<GameStateCommand>();
+        GameOverReason? ended;
+
+        // As GameController.Init + InitNewGame: factories, a new convoy, the event controller with its view.
+        void NewGame()
+        {
+            NameGenerator.Init();
+            new EquipmentFactory().Init();
+            new RewardFactory().Init();
+            new OperatorFactory().Init();
+            new EnemyFactory().Init();
+            var factory = new GameEventFactory();
+            factory.Init();
+            new FollowerFactory().Init();
+            GameObject game = new GameObject("GameController", typeof(GameEventController));
+            convoy = new GameObject("ConvoyHolder").AddComponent<ConvoyHolder>();
+            EngineHost.FillUnsetFields(game);
+            events = game.GetComponent<GameEventController>();
+            events.Init();
+            events.onSentStateCommand += (c, p) => commands.Add(c);
+            events.onEndGame += r => ended = r;
+            LoadoutClassData cls = DatabaseFactory.Instance.GetForGame<LoadoutClassDatabase>(string.Empty).GetDefault();
+            LoadoutConvoyData cvy = DatabaseFactory.Instance.GetForGame<LoadoutConvoyDatabase>(string.Empty).GetDefault();
+            convoy.CreateNewGameData(cls, cvy, GameMode.Campaign, Difficulty.Normal);
+            events.CreateNewGameData(cls);
+            factory.BuildData(events.GetData());
+            events.InitView();
+            view = (GameEventView)events.GetScreen();
+        }
+
+        // As TravelEventGameState: the event arrives with the state params, then the controller is activated.
+        void Start(GameEvent gameEvent)
+        {
+            events.SetContext(GameEventContext.Travel);
+            events.HandleStateParams(new GameStateParamsGameEvent(gameEvent, new RouteTriggerData()));
+            events.Activate();
+        }
+
+        static GameEvent Shipped(string id) => GameEventFactory.Instance.GetEventByUID(id);
+
+        [Fact]
+        public void EventShowsItsFirstTextAndTheChosenOptionAppliesTheOutcomeThenEnds()
+        {
+            NewGame();
+            int food = convoy.Food.Value;
+            Start(Shipped("ABANDONED_CART"));
+            Assert.Equal("intro", view.CurrentNode.Id);
+
+            view.SelectOption(0);
+            Assert.Equal("take", view.CurrentNode.Id);
+            Assert.Equal(food, convoy.Food.Value);
+            view.AcceptOutcome();
+            Assert.Equal(food + 3, convoy.Food.Value);
+            view.AcceptOutcome();
+            Assert.Equal(food + 3, convoy.Food.Value);
+
+            view.SelectOption(0);
+            Assert.Equal(new[] { GameStateCommand.EndEvent }, commands);
+        }
+
+        [Fact]
+        public void SecondOptionWithoutATargetEndsTheEventWithoutOutcome()
+        {
+            NewGame();
+            int food = convoy.Food.Value;
+            Start(Shipped("ABANDONED_CART"));
+            view.SelectOption(1);
+            Assert.Equal(new[] { GameStateCommand.EndEvent }, commands);
+            Assert.Equal(food, convoy.Food.Value);
+        }
+
+        [Fact]
+        public void TextNamesTheConvoysFollowerPickedByTheEvent()
+        {
+            NewGame();
+            Start(Shipped("RIVER_CROSSING"));
+            view.SelectOption(0);
+            Follower picked = view.TempFollowers[0];
+            Assert.NotNull(picked);
+            Assert.Contains(picked.name, view.CurrentText);
+        }
+
+        [Fact]
+        public void SkillCheckPassesOrFailsByItsChance()
+        {
+            NewGame();
+            var seen = new HashSet<string>();
+            for (int run = 0; run < 12 && seen.Count < 2; run++)
+            {
+                int food = convoy.Food.Value, hope = convoy.Hope.Value;
+                Start(Shipped("RIVER_CROSSING"));
+                view.SelectOption(0);
+                string outcome = view.CurrentNode.Id;
+                seen.Add(outcome);
+                view.AcceptOutcome();
+                if (outcome == "success")
+                    Assert.Equal(hope + 2, convoy.Hope.Value);
+                else
+                {
+                    Assert.Equal("failure", outcome);
+                    Assert.Equal(food - 2, convoy.Food.Value);
+                    Assert.True(view.TempFollowers[0].wounds > 0);
+                }
+                view.SelectOption(0);
+            }
+            Assert.Equal(2, seen.Count);
+        }
+
+        [Fact]
+        public void ConflictNodeStartsAConflictAndAWinCarriesTheEventOn()
+        {
+            NewGame();
+            Start(Shipped("BEAST_AMBUSH"));
+            view.SelectOption(0);
+            Assert.Equal(new[] { GameStateCommand.StartConflict }, commands);
+
+            events.HandleStateParams(new GameStateParamsGameEvent(ConflictOutcome.WinKill));
+            events.Activate();
+            Assert.Equal("won", view.CurrentNode.Id);
+            view.SelectOption(0);
+            Assert.Equal(GameStateCommand.EndEvent, commands[commands.Count - 1]);
+        }
+
+        // start -> random (all weight on the second branch) -> set flag -> game end
+        [Fact]
+        public void RandomNodePicksByWeightFlagIsSetAndGameEndNodeEndsTheGame()
+        {
+            NewGame();
+            var gameEvent = ScriptableObject.CreateInstance<GameEvent>();
+            var start = new StartNodeData();
+            var random = new RandomNodeData { resultWeights = new List<float> { 0f, 1f } };
+            var deadEnd = new GameEndNodeData { gameOverReason = GameOverReason.UNKNOWN };
+            var flag = new SetFlagNodeData { changeData = SetFlagNodeData.Type.SetFlag, flagName = "VOW_TAKEN" };
+            var end = new GameEndNodeData { gameOverReason = GameOverReason.FinalIsolated };
+            start.OutGoingNodes.Add(random.Id);
+            random.OutGoingNodes.AddRange(new[] { deadEnd.Id, flag.Id });
+            flag.OutGoingNodes.Add(end.Id);
+            gameEvent.startNodes.Add(start);
+            gameEvent.randomNodes.Add(random);
+            gameEvent.setFlagNodes.Add(flag);
+            gameEvent.gameEndNodes.AddRange(new[] { deadEnd, end });
+
+            Start(gameEvent);
+
+            Assert.True(convoy.HasEventFlag("VOW_TAKEN"));
+            Assert.Equal(GameOverReason.FinalIsolated, ended);
+        }
+    }
+}
