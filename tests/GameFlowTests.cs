@@ -24,6 +24,16 @@ namespace NowhereProphet.Tests
         }
 
         [Fact]
+        public void TheGameSceneStartsANewGameWithTheDefaultLoadoutInTheTravelState()
+        {
+            GameStateMachine stateMachine = StartGame(false);
+
+            Assert.Equal(GameStateName.Travel, stateMachine.GetCurrentGameStateName());
+            Assert.Equal("CLASS_WANDERER", ConvoyHolder.Instance.GetClassLoadoutID());
+            Assert.NotNull(Object.FindObjectOfType<NowhereProphet.Travel.TravelController>().GetData().CurrentRoute);
+        }
+
+        [Fact]
         public void TheGameAutosavesAndAStartedGameContinuesFromItsSave()
         {
             StartGame(false);
