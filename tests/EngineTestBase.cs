@@ -32,6 +32,10 @@ namespace NowhereProphet.Tests
             // The game's asset caches outlive a scene, as in Unity; a test starts with none.
             typeof(DatabaseFactory).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             NowhereProphet.ResourceManager.Clear();
+            // Each test plays as a new player: services and progress start again from its own data folder.
+            typeof(GameServiceHelper).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(NowhereProphet.Progress.GameProgress).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            Nortevik.Stats.GameStats.ClearScope(Nortevik.Stats.GameStatsScope.Total);
         }
 
         public void Dispose()
