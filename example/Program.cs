@@ -6,18 +6,24 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Nortevik.Localization;
 using NowhereProphet;
+using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.AI;
 using NowhereProphet.Conflict.Commands;
+using NowhereProphet.Conflict.Views;
 using NowhereProphet.Convoy.Views;
 using NowhereProphet.GameEvents;
+using NowhereProphet.GameEvents.Views;
+using NowhereProphet.Help;
 using NowhereProphet.Intro;
 using NowhereProphet.Menu;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using NowhereProphet.Travel.Views;
 using NowhereProphet.Views;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -62,15 +68,49 @@ public static class Program
         {
             Ui();
             new GameObject("Menu", typeof(MenuController));
+            new GameObject("Button", typeof(RectTransform), typeof(Button)); // the blank that the scene's other buttons share
+            Own<Button>(new GameObject("GameModeSelect").AddComponent<GameModeSelectScreen>(), "btnNextMode", "btnContinue");
+            Own<Button>(new GameObject("LoadoutOverview").AddComponent<LoadoutOverviewScreen>(), "changeClass", "changeConvoy", "renameButton", "startGameButton");
+            Own<Button>(new GameObject("LoadoutClass").AddComponent<LoadoutClassScreen>(), "selectButton:SelectClass");
+            Own<Button>(new GameObject("LoadoutConvoy").AddComponent<LoadoutConvoyScreen>(), "selectButton:SelectConvoy");
+            new GameObject("PageAnimator", typeof(RectTransform), typeof(CanvasGroup), typeof(PaginatedViewAnimator));
+            Set(new GameObject("DeckStats").AddComponent<ConflictCardDeckStats>(), "costBars",
+                Enumerable.Range(0, 6).Select(cost => new GameObject("CostBar" + cost).AddComponent<FillableBarView>()).ToArray());
+            var help = new GameObject("HelpArchive").AddComponent<HelpArchiveManager>();
+            help.pages = Resources.LoadAll<HelpArchivePage>("HelpArchive");
+            help.btnPrefab = Resources.Load<HelpArchivePageButton>("Prefabs/HelpArchivePageButton");
         });
         EngineHost.RegisterScene(2, "Game", () =>
         {
             Ui();
-            new GameObject("Game", typeof(GameController), typeof(GameStateMachine), typeof(ConflictController), typeof(CommandHandler),
-                typeof(EnemyAI), typeof(TravelController), typeof(GameEventController), typeof(ConvoyHolder));
+            var game = new GameObject("Game", typeof(GameController), typeof(GameStateMachine), typeof(ConflictController), typeof(CommandHandler),
+                typeof(TravelController), typeof(GameEventController), typeof(ConvoyHolder));
+            new GameObject("EnemyAI", typeof(EnemyAI), typeof(CommandHandler)).transform.SetParent(game.transform); // the AI simulates on a handler of its own
             new GameObject("PrefabPool", typeof(PrefabPoolManager));
             new GameObject("RoadView", typeof(RoadView), typeof(Animator));
-            new GameObject("RestView", typeof(RestView), typeof(Animator));
+            new GameObject("Button", typeof(RectTransform), typeof(Button)); // the blank that the scene's other buttons share
+            Own<Button>(new GameObject("RestView", typeof(RestView), typeof(Animator)).GetComponent<RestView>(), "healLeaderButton", "healConvoyButton");
+            Own<Button>(new GameObject("Teacher").AddComponent<BuildingScreenTeacher>(), "btnLevelUp", "btnForgetCard");
+            new GameObject("LocalizedText", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProUGUI)); // a localized label is on a text
+            Set(new GameObject("DeckStats").AddComponent<ConflictCardDeckStats>(), "costBars",
+                Enumerable.Range(0, 6).Select(cost => new GameObject("CostBar" + cost).AddComponent<FillableBarView>()).ToArray());
+            var buffList = new GameObject("BuffMiniList").AddComponent<BuffMiniListView>();
+            Set(buffList, "powerViewPrefab", new GameObject("PowerMiniView", typeof(RectTransform)).AddComponent<PowerMiniView>());
+            Set(buffList, "buffViewPrefab", new GameObject("BuffMiniView", typeof(RectTransform)).AddComponent<BuffMiniView>());
+            Set(new GameObject("CardVisuals", typeof(RectTransform)).AddComponent<CardViewVisuals>(), "woundSprites", new[] { "Blessed", "Wounded", "Dying" }.Select(n => new Sprite { name = n }).ToArray());
+            // the shop's own cargo grid and each details view with its own action button; the other screens' cargo grids share a blank
+            new GameObject("CargoGrid", typeof(CargoGridManager));
+            var shopGrid = new GameObject("ShopCargoGrid").AddComponent<CargoGridManager>();
+            Set(new GameObject("Shop").AddComponent<BuildingScreenShop>(), "cargoGrid", shopGrid);
+            var details = new CargoDetailsView[] { new GameObject("RewardCardDetails").AddComponent<RewardCardDetailsView>(), new GameObject("CargoDetails").AddComponent<CargoDetailsView>(), new GameObject("ShopCargoDetails").AddComponent<CargoDetailsView>() };
+            foreach (var view in details)
+                typeof(CargoDetailsView).GetField("actionButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, new GameObject("ActionButton", typeof(RectTransform)).AddComponent<Button>());
+            Set(shopGrid, "cargoDetails", details[2]);
+            var recruiting = new GameObject("Recruiting").AddComponent<BuildingScreenRecruiting>();
+            var recruits = new GameObject("RecruitCards", typeof(RectTransform), typeof(PaginatedCardBuyableView));
+            recruits.transform.SetParent(recruiting.transform, false); // shown with its screen
+            Set(recruiting, "paginatedCards", recruits.GetComponent<PaginatedCardBuyableView>());
+            Set(new GameObject("GameEventView").AddComponent<GameEventView>(), "optionButtons", EventOptionButtons());
             var camp = new GameObject("CampBackground").AddComponent<CampBackgroundView>();
             Set(camp, "foregrounds", new[] { new GameObject("ForegroundLeft").AddComponent<Image>(), new GameObject("ForegroundRight").AddComponent<Image>() });
             Set(camp, "charImage", Resources.LoadAll<Sprite>("Sprites/Camp").ToList());
@@ -78,7 +118,17 @@ public static class Program
             travelSound.clip = Resources.Load<AudioClip>("Audio/Travel");
             Set(new GameObject("ConstantSound").AddComponent<ConstantSound>(), "audioClips", new[] { travelSound });
         });
-        EngineHost.RegisterScene(3, "EndScreen", () => { Ui(); new GameObject("EndScreen", typeof(EndScreenController)); });
+        EngineHost.RegisterScene(3, "EndScreen", () =>
+        {
+            Ui();
+            new GameObject("Text", typeof(RectTransform), typeof(TextMeshProUGUI)); // the blank that the scene's other texts share
+            var end = new GameObject("EndScreen").AddComponent<EndScreenController>();
+            Own<TextMeshProUGUI>(end, "header");
+            var show = new GameObject("ShowAnim").AddComponent<Animation>();
+            show.clip = new AnimationClip { name = "EndScreenShow", length = 0.5f };
+            Set(end, "showAnim", show);
+            Own<TextMeshProUGUI>(new GameObject("GameStats").AddComponent<GameStatsView>(), "labels", "values");
+        });
         EngineHost.RegisterScene(5, "ErrorScreen", () => { Ui(); new GameObject("ErrorScreen", typeof(ErrorScreenController)); });
         EngineHost.RegisterScene(6, "FirstPlayWarning", () => { Ui(); new GameObject("Warning", typeof(WarningScreenController)); });
         EngineHost.RegisterScene(8, "IntroText", () => { Ui(); new GameObject("IntroText", typeof(IntroController)); });
@@ -92,6 +142,21 @@ public static class Program
         new GameObject("TooltipManager", typeof(TooltipManager));
         new GameObject("PauseMenu", typeof(PauseMenu)).SetActive(false);
     }
+
+    // Elements of their own ("field" or "field:ObjectName"), as each button or text of a real scene is its own object.
+    static void Own<T>(Component component, params string[] fields) where T : Component
+    {
+        foreach (string[] field in fields.Select(f => f.Split(':')))
+            Set(component, field[0], new GameObject(field[field.Length - 1], typeof(RectTransform)).AddComponent<T>());
+    }
+
+    // The event screen's option buttons, each with its label.
+    public static Button[] EventOptionButtons() => Enumerable.Range(0, 4).Select(i =>
+    {
+        var button = new GameObject("Option" + i, typeof(RectTransform), typeof(Button));
+        new GameObject("Label", typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(button.transform, false);
+        return button.GetComponent<Button>();
+    }).ToArray();
 
     static void Set(Component component, string field, object value) =>
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);

@@ -7,13 +7,22 @@ using NowhereProphet.GameEvents.Data;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Xunit.Abstractions;
 
 namespace NowhereProphet.Tests
 {
-    public class ConflictTests : EngineTestBase
+    public class ConflictTests : EngineTestBase, System.IDisposable
     {
+        // Leaving the scene disables its views (they unhook the static drag events) and stops the AI, as Unity's unload does.
+        void System.IDisposable.Dispose()
+        {
+            foreach (var v in Object.FindObjectsOfType<NowhereProphet.Conflict.Views.ConflictView>()) v.gameObject.SetActive(false);
+            foreach (var ai in Object.FindObjectsOfType<NowhereProphet.Conflict.AI.EnemyAI>()) ai.Shutdown();
+            Dispose();
+        }
+
         readonly ITestOutputHelper output;
         public ConflictTests(ITestOutputHelper o) { output = o; Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) output.WriteLine(t + ": " + m + " " + st); }; }
 
@@ -23,16 +32,14 @@ namespace NowhereProphet.Tests
         {
             PlayerPrefs.SetInt(Config.playerPrefsHelpDisabled, 1); // no help popups (they pause the game)
             PlayerPrefs.SetInt("combatWeatherDisabled", 1); // the options screen's blank toggles are one object: keep both options equal
-            Program.Main(new[] { "2", "0" });
-            var view = Object.FindObjectOfType<NowhereProphet.Conflict.Views.ConflictView>();
+            Program.RegisterScenes();
+            SceneManager.LoadScene(2);
+            cc = Object.FindObjectOfType<ConflictController>();
+            var view = cc.view;
             view.playerSideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
             view.enemySideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
             FillAbstractFields();
-            foreach (var p in Object.FindObjectsOfType<NowhereProphet.Views.PauseMenu>()) p.gameObject.SetActive(false); // a scene keeps its pause menu hidden
-            new GameObject("PrefabPoolManager").AddComponent<PrefabPoolManager>();
             EngineHost.RunFrames(30);
-            cc = Object.FindObjectOfType<ConflictController>();
-            Time.timeScale = 1; // something in the blank travel screen pauses the game (timeScale 0): not yet traced
             var ev = Resources.Load<GameEvent>("Databases/GameEvent/SCRIPTED_FIRSTCOMBAT");
             var node = ev.conflictNodes[0];
             var data = node.BuildConflictData(new RouteTriggerData());
@@ -73,7 +80,8 @@ namespace NowhereProphet.Tests
                     var ft = f.FieldType;
                     if (ft == typeof(Sprite[]) && ((Sprite[])f.GetValue(c))?.Length == 0)
                         f.SetValue(c, Enumerable.Range(0, 5).Select(i => new Sprite()).ToArray());
-                    if (!ft.IsAbstract || !typeof(MonoBehaviour).IsAssignableFrom(ft) || f.GetValue(c) != null) continue;
+                    if (!ft.IsAbstract || !typeof(MonoBehaviour).IsAssignableFrom(ft) || f.GetValue(c) != null
+                        || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
                     var concrete = game.GetTypes().FirstOrDefault(t => !t.IsAbstract && ft.IsAssignableFrom(t));
                     if (concrete == null) continue;
                     var comp = new GameObject(concrete.Name, typeof(RectTransform)).AddComponent(concrete);
@@ -96,6 +104,62 @@ namespace NowhereProphet.Tests
             Assert.Equal(new[] { "Hound", "Hound", "Wolf", "Wolf" }, names);
             Assert.True(d.GetLeader(1).Health > 0);
             Assert.True(d.GetLeader(0).Health > 0);
+        }
+
+        BoardCard Hand(ConflictData d, int side, string name) =>
+            d.GetHandCards(DeckType.Convoy, side).Concat(d.GetHandCards(DeckType.Leader, side)).First(c => c.GetCard().name == name);
+
+        // Job: the player plays a follower card on an empty slot of their grid and an attack card on the enemy leader.
+        [Fact]
+        public void PlayingCardsPaysMomentumAndResolvesTheirEffects()
+        {
+            UnityEngine.Random.InitState(3); // a deal with an attack card in the leader hand
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            int momentum = me.Momentum, enemyHealth = d.GetLeader(1).Health;
+            var follower = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCard().momentumCost == 1);
+            var attack = d.GetHandCards(DeckType.Leader, 0).First(c => c.GetCard() is NowhereProphet.AssetPrototypes.CardAttack);
+            var slot = d.GetFreeSlots(0)[0];
+            cc.DoPlayCard(me, follower, slot);
+            RunUntilIdle();
+            Assert.Equal(follower.GetCard().name, d.GetFollowerInSlot(slot)?.card.name);
+            cc.DoPlayCard(me, attack, d.GetLeader(1));
+            RunUntilIdle();
+            Assert.Equal(momentum - 1 - attack.GetCard().momentumCost, me.Momentum);
+            Assert.Equal(enemyHealth - ((NowhereProphet.AssetPrototypes.CardAttack)attack.GetCard()).damage, d.GetLeader(1).Health);
+        }
+
+        // Job: a follower card dragged onto the enemy's grid is refused with the illegal-target message; nothing is paid.
+        [Fact]
+        public void AnIllegalTargetIsRefusedWithItsMessage()
+        {
+            var d = StartConflict();
+            var card = Hand(d, 0, "Pilgrim");
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            card.baseView.OnBeginDrag(pointer);
+            d.GetFreeSlots(1)[0].view.OnDrop(pointer);
+            card.baseView.OnEndDrag(pointer);
+            RunUntilIdle();
+            Assert.Equal(3, d.GetLeader(0).Momentum);
+            Assert.Contains(card, d.GetHandCards(DeckType.Convoy, 0));
+            EngineHost.RunFrames(2);
+            Assert.Equal(LocaStrings.messageConflictCardIllegalTarget, Object.FindObjectOfType<ScreenMessageView>().messageText.text);
+        }
+
+        // Job (issue 7): the player ends the turn; the AI plays legal actions on the enemy's turn until it ends it.
+        [Fact]
+        public void TheEnemyAIPlaysItsTurnAndEndsIt()
+        {
+            var d = StartConflict();
+            cc.DoEndTurn(d.GetLeader(0));
+            RunUntilIdle();
+            Assert.Equal(1, d.GetActiveSide());
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < 60000 && d.GetActiveSide() == 1) { EngineHost.RunFrames(1); System.Threading.Thread.Sleep(2); }
+            Assert.Equal(0, d.GetActiveSide());
+            var enemyActions = d.GetLog().Where(a => a != null && a.GetSide() == 1).ToList();
+            Assert.True(enemyActions.Count >= 2, "the AI played something before ending its turn");
+            Assert.Equal(ConflictAction.ActionType.EndTurn, enemyActions[0].actionType); // the log is newest first
         }
     }
 }

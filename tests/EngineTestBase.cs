@@ -36,6 +36,8 @@ namespace NowhereProphet.Tests
             typeof(GameServiceHelper).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(NowhereProphet.Progress.GameProgress).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Nortevik.Stats.GameStats.ClearScope(Nortevik.Stats.GameStatsScope.Total);
+            foreach (FieldInfo values in typeof(DataTransfer).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                ((System.Collections.IDictionary)values.GetValue(null)).Clear();
         }
 
         public void Dispose()

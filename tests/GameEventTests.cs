@@ -36,6 +36,8 @@ namespace NowhereProphet.Tests
             convoy = new GameObject("ConvoyHolder").AddComponent<ConvoyHolder>();
             EngineHost.FillUnsetFields(game);
             events = game.GetComponent<GameEventController>();
+            typeof(GameEventView).GetField("optionButtons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(Object.FindObjectOfType<GameEventView>(), Program.EventOptionButtons());
             events.Init();
             events.onSentStateCommand += (c, p) => commands.Add(c);
             events.onEndGame += r => ended = r;
@@ -139,6 +141,81 @@ namespace NowhereProphet.Tests
             Assert.Equal("won", view.CurrentNode.Id);
             view.SelectOption(0);
             Assert.Equal(GameStateCommand.EndEvent, commands[commands.Count - 1]);
+        }
+
+        UnityEngine.UI.Button[] OptionButtons() =>
+            (UnityEngine.UI.Button[])typeof(GameEventView).GetField("optionButtons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
+
+        // start -> text with a flag option (hidden while locked), a food option (shown locked) and a plain option
+        static GameEvent ConditionalEvent(string flag, int food)
+        {
+            var gameEvent = ScriptableObject.CreateInstance<GameEvent>();
+            var start = new StartNodeData();
+            var text = new TextNodeData { TextReplacements = new TextNodeReplaceSetting[0], DefinedChanges = new ConvoyStatChange[0], GenericLosses = new GameEventLossGeneric[0],
+                DefinedLosses = new GameEventLoss[0], GenericRewards = new GameEventRewardGeneric[0], DefinedRewardCards = new GameEventReward[0] };
+            text.Options.Add(new TextNodeOptionData { useSpecialCondition = true, hideWhenLocked = true,
+                conditionSpecial = new GameEventConditionSpecial { checkFlag = true, eventFlagName = flag } });
+            text.Options.Add(new TextNodeOptionData { useConvoyCondition = true,
+                conditionConvoy = new GameEventConditionConvoy { useMinConvoyStat = true, minConvoyStat = new ConvoyStatChange(ConvoyStat.Food, food) } });
+            text.Options.Add(new TextNodeOptionData());
+            start.OutGoingNodes.Add(text.Id);
+            gameEvent.startNodes.Add(start);
+            gameEvent.textNodes.Add(text);
+            return gameEvent;
+        }
+
+        [Fact]
+        public void OptionConditionsHideOrLockOptionsTheConvoyDoesNotMeet()
+        {
+            NewGame();
+            Start(ConditionalEvent("VOW_TAKEN", convoy.Food.Value + 1));
+            var buttons = OptionButtons();
+            Assert.False(buttons[0].gameObject.activeSelf);
+            Assert.True(buttons[1].gameObject.activeSelf);
+            Assert.False(buttons[1].interactable);
+            Assert.True(buttons[2].gameObject.activeSelf && buttons[2].interactable);
+            Assert.False(buttons[3].gameObject.activeSelf);
+
+            convoy.Food.Value++;
+            Start(ConditionalEvent("VOW_TAKEN", convoy.Food.Value));
+            Assert.True(buttons[1].interactable);
+        }
+
+        [Fact]
+        public void FlagSetByOneEventUnlocksTheOptionOfALaterEvent()
+        {
+            NewGame();
+            var vow = ScriptableObject.CreateInstance<GameEvent>();
+            var start = new StartNodeData();
+            var flag = new SetFlagNodeData { changeData = SetFlagNodeData.Type.SetFlag, flagName = "VOW_TAKEN" };
+            start.OutGoingNodes.Add(flag.Id);
+            vow.startNodes.Add(start);
+            vow.setFlagNodes.Add(flag);
+            Start(vow);
+            Assert.Equal(new[] { GameStateCommand.EndEvent }, commands);
+
+            Start(ConditionalEvent("VOW_TAKEN", 0));
+            Assert.True(OptionButtons()[0].gameObject.activeSelf);
+            Assert.True(OptionButtons()[0].interactable);
+        }
+
+        [Fact]
+        public void TriggerEventNodeCarriesOnInTheNamedEvent()
+        {
+            NewGame();
+            var gameEvent = ScriptableObject.CreateInstance<GameEvent>();
+            var start = new StartNodeData();
+            var trigger = new TriggerEventNodeData { eventName = "ABANDONED_CART" };
+            start.OutGoingNodes.Add(trigger.Id);
+            gameEvent.startNodes.Add(start);
+            gameEvent.triggerEventNodes.Add(trigger);
+            int food = convoy.Food.Value;
+
+            Start(gameEvent);
+            Assert.Equal("intro", view.CurrentNode.Id);
+            view.SelectOption(0);
+            view.AcceptOutcome();
+            Assert.Equal(food + 3, convoy.Food.Value);
         }
 
         // start -> random (all weight on the second branch) -> set flag -> game end

@@ -3,6 +3,7 @@ using System.Linq;
 using Nortevik.ScriptableObjectDatabase;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Convoy;
+using NowhereProphet.Convoy.Views;
 using NowhereProphet.GameEvents;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
@@ -49,6 +50,229 @@ namespace NowhereProphet.Tests
                     sb.Append($"{route.routeNodes.FindIndex(n => n.guid == r.startNodeUID)}-{route.routeNodes.FindIndex(n => n.guid == r.endNodeUID)}/{r.numSteps}/{r.terrainType};");
             }
             return sb.ToString();
+        }
+
+        static T GetField<T>(object target, string name) =>
+            (T)target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+
+        [Fact]
+        public void RestAtACampHealsTheProphetForFoodAndUsesACampUse()
+        {
+            NewGame();
+            TravelData data = travel.GetData();
+            RouteNode camp = data.CurrentRoute.CurrentNode;
+            var rest = Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
+            Assert.True(rest.gameObject.activeSelf);
+            convoy.prophet.Damage.Value = 8;
+            rest.UpdateConvoyButtons();
+            int food = convoy.Food.Value, uses = camp.numCampUses;
+
+            GetField<UnityEngine.UI.Button>(rest, "healLeaderButton").onClick.Invoke();
+
+            Assert.Equal(8 - Config.GetRestHealAmount(true), convoy.prophet.Damage.Value);
+            Assert.Equal(food - Config.GetRestCost(camp.isMajorCamp, true).change, convoy.Food.Value);
+            Assert.Equal(uses - 1, camp.numCampUses);
+
+            Follower follower = convoy.GetFollowers()[0];
+            follower.wounds = 1;
+            food = convoy.Food.Value;
+            GetField<UnityEngine.UI.Button>(rest, "healConvoyButton").onClick.Invoke();
+            Assert.Equal(0, follower.wounds);
+            Assert.Equal(food - Config.GetRestCost(camp.isMajorCamp, false).change, convoy.Food.Value);
+            Assert.Equal(uses - 2, camp.numCampUses);
+        }
+
+        [Fact]
+        public void RestIsRefusedWhenUnhurtOrWithoutFoodOrCampUses()
+        {
+            NewGame();
+            RouteNode camp = travel.GetData().CurrentRoute.CurrentNode;
+            var rest = Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
+            var heal = GetField<UnityEngine.UI.Button>(rest, "healLeaderButton");
+            int uses = camp.numCampUses;
+
+            heal.onClick.Invoke();
+            Assert.Equal(uses, camp.numCampUses);
+
+            convoy.prophet.Damage.Value = 8;
+            convoy.Food.Value = Config.GetRestCost(camp.isMajorCamp, true).change - 1;
+            heal.onClick.Invoke();
+            Assert.Equal(8, convoy.prophet.Damage.Value);
+
+            convoy.Food.Value = 50;
+            camp.numCampUses = 0;
+            rest.UpdateConvoyButtons();
+            Assert.False(heal.interactable);
+            heal.onClick.Invoke();
+            Assert.Equal(8, convoy.prophet.Damage.Value);
+            Assert.Equal(50, convoy.Food.Value);
+        }
+
+        static UnityEngine.UI.Button ActionButton(NowhereProphet.Convoy.Views.CargoDetailsView details) =>
+            (UnityEngine.UI.Button)typeof(NowhereProphet.Convoy.Views.CargoDetailsView).GetField("actionButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+
+        // The convoy stands at a plain node of the map that the generator made a market, with the rest screen shown.
+        NowhereProphet.Travel.Views.RestView EnterMarket()
+        {
+            TravelData data = travel.GetData();
+            travel.ShowTravelScreen(TravelData.TravelScreen.Road);
+            EngineHost.RunFrames(30);
+            RouteNode node = data.CurrentRoute.routeNodes.First(n => n.nodeType == RouteNodeType.None);
+            var locations = new RouteGeneratorContentLocations(new System.Random(1));
+            locations.Init();
+            node.nodeType = RouteNodeType.Shop;
+            node.location = locations.GetMilestone(node, "Market");
+            data.CurrentRoute.EnterNode(node);
+            travel.ShowTravelScreen(TravelData.TravelScreen.Rest);
+            EngineHost.RunFrames(30);
+            return Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
+        }
+
+        // A building of the market clicked on the rest screen.
+        Building OpenBuilding(Building.BuildingType type)
+        {
+            NewGame();
+            EnterMarket();
+            var button = Object.FindObjectsOfType<NowhereProphet.Travel.Views.BuildingButton>().First(b => b.LinkedObject?.buildingType == type);
+            button.OnPointerClick(null);
+            EngineHost.RunFrames(30);
+            return button.LinkedObject;
+        }
+
+        // The market's shop: its cards for sale.
+        List<NowhereProphet.Travel.Views.RewardCardView> OpenShop()
+        {
+            OpenBuilding(Building.BuildingType.Shop);
+            return Object.FindObjectsOfType<NowhereProphet.Travel.Views.RewardCardView>().Where(c => c.LinkedObject != null).ToList();
+        }
+
+        [Fact]
+        public void RecruitingAddsTheChosenFollowerForBatteries()
+        {
+            Building building = OpenBuilding(Building.BuildingType.Recruiting);
+            var card = Object.FindObjectsOfType<NowhereProphet.Cards.CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
+            convoy.Batteries.Value = 100;
+            int followers = convoy.FollowerCount, offered = building.followerCards.Count, cost = card.GetCost();
+
+            card.OnPointerClick(null);
+            card.OnPointerClick(null);
+
+            Assert.Equal(followers + 1, convoy.FollowerCount);
+            Assert.Equal(100 - cost, convoy.Batteries.Value);
+            Assert.Equal(offered - 1, building.followerCards.Count);
+        }
+
+        [Fact]
+        public void ShopRefusesToSellWithoutEnoughBatteries()
+        {
+            var card = OpenShop().First(c => c.LinkedObject.GetCost() > 0);
+            convoy.Batteries.Value = card.LinkedObject.GetCost() - 1;
+            int n = convoy.cargo.Count;
+            card.OnPointerClick(null);
+            ActionButton(Object.FindObjectOfType<NowhereProphet.Travel.Views.RewardCardDetailsView>()).onClick.Invoke();
+            Assert.Equal(n, convoy.cargo.Count);
+            Assert.Equal(card.LinkedObject.GetCost() - 1, convoy.Batteries.Value);
+        }
+
+        [Fact]
+        public void ShopBuysAndSellsCargoForBatteries()
+        {
+            var cards = OpenShop();
+            convoy.Batteries.Value = 100;
+            int n = convoy.cargo.Count;
+            cards[0].OnPointerClick(null);
+            ActionButton(Object.FindObjectOfType<NowhereProphet.Travel.Views.RewardCardDetailsView>()).onClick.Invoke();
+            Assert.Equal(n + 1, convoy.cargo.Count);
+            Assert.Equal(100 - cards[0].LinkedObject.GetCost(), convoy.Batteries.Value);
+            EngineHost.RunFrames(60);
+
+            var shop = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenShop>();
+            shop.ButtonEvent(InputHelper.Button.NextContext);
+            var cargo = Object.FindObjectsOfType<NowhereProphet.Convoy.Views.CargoCard>().First(c => c.isActiveAndEnabled && c.LinkedObject != null && c.LinkedObject.GetSellValue() > 0);
+            int batteries = convoy.Batteries.Value, value = cargo.LinkedObject.GetSellValue();
+            cargo.OnPointerClick(null);
+            ActionButton(GetField<NowhereProphet.Convoy.Views.CargoDetailsView>(GetField<object>(shop, "cargoGrid"), "cargoDetails")).onClick.Invoke();
+            Assert.Equal(batteries + value, convoy.Batteries.Value);
+            Assert.Equal(n, convoy.cargo.Count);
+        }
+
+        [Fact]
+        public void ReachingTheLastJourneysEndEndsTheGame()
+        {
+            NewGame();
+            TravelData data = travel.GetData();
+            Route route = data.CurrentRoute;
+            RouteNode before = route.routeNodes.First(n => n.GetOutgoingNodes().Contains(route.EndNode));
+            travel.ShowTravelScreen(TravelData.TravelScreen.Road);
+            EngineHost.RunFrames(30);
+            route.EnterNode(before);
+            before.GetRoadTo(route.EndNode).eventSteps.Clear();
+            route.EnterRoadTo(route.EndNode);
+            travel.StartTravel();
+            EngineHost.RunFrames(60 * (before.GetRoadTo(route.EndNode).numSteps + 4));
+            var view = Object.FindObjectOfType<NowhereProphet.GameEvents.Views.GameEventView>();
+            Assert.Equal("arrival", view.CurrentNode.Id);
+            view.SelectOption(0);
+            EngineHost.RunFrames(120);
+
+            Assert.Equal(3, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+            Assert.True(((GameScore)DataTransfer.GetObject("gameScoreDetails")).completedGame);
+        }
+
+        [Fact]
+        public void RecruitingRefusesAFollowerTheConvoyCannotPayFor()
+        {
+            Building building = OpenBuilding(Building.BuildingType.Recruiting);
+            var card = Object.FindObjectsOfType<NowhereProphet.Cards.CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
+            convoy.Batteries.Value = card.GetCost() - 1;
+            int followers = convoy.FollowerCount, offered = building.followerCards.Count;
+
+            card.OnPointerClick(null);
+            card.OnPointerClick(null);
+
+            Assert.Equal(followers, convoy.FollowerCount);
+            Assert.Equal(card.GetCost() - 1, convoy.Batteries.Value);
+            Assert.Equal(offered, building.followerCards.Count);
+        }
+
+        [Fact]
+        public void TeacherTeachesTheProphetAChosenTalentForItsCost()
+        {
+            Building building = OpenBuilding(Building.BuildingType.Teacher);
+            var teacher = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenTeacher>();
+            convoy.Food.Value = 50;
+            convoy.Batteries.Value = 50;
+            int cards = convoy.prophet.GetLeaderCards(0).Count;
+
+            GetField<UnityEngine.UI.Button>(teacher, "btnLevelUp").onClick.Invoke();
+            Assert.Equal(50 - building.useCost.change, convoy.GetStat(building.useCost.stat));
+            var talent = GetField<TalentOptionButton[]>(GetField<TalentOptionLayout>(teacher, "talentLayout"), "talentButtons").First(t => t.gameObject.activeSelf);
+            var card = GetField<NowhereProphet.Cards.CardViewButton>(talent, "cardButton");
+            card.OnPointerClick(null); // turn over
+            card.OnPointerClick(null); // select
+            card.OnPointerClick(null); // accept
+
+            Assert.Equal(cards + 1, convoy.prophet.GetLeaderCards(0).Count);
+            Assert.False(building.CanBeUsed());
+        }
+
+        [Fact]
+        public void TeacherForgetsACardForItsCostAndOpensTheDeck()
+        {
+            Building building = OpenBuilding(Building.BuildingType.Teacher);
+            var teacher = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenTeacher>();
+            ConvoyStatChange cost = Config.GetTeacherForgetCost(building.level, building.isMajor);
+            convoy.Food.Value = 50;
+            convoy.Batteries.Value = 50;
+            int focus = convoy.GetStat(ConvoyStat.Focus);
+
+            GetField<UnityEngine.UI.Button>(teacher, "btnForgetCard").onClick.Invoke();
+            EngineHost.RunFrames(30);
+
+            Assert.Equal(50 - cost.change, convoy.GetStat(cost.stat));
+            Assert.Equal(focus + 1, convoy.GetStat(ConvoyStat.Focus));
+            Assert.False(building.CanBeUsed());
+            Assert.True(Object.FindObjectOfType<OperatorDetailsDeck>().gameObject.activeSelf);
         }
 
         [Fact]

@@ -131,7 +131,7 @@ namespace NowhereProphet.Conflict.AI {
 		public void StopAI() {
 			abort = true;
 			if (thread != null) {
-				thread.Abort();
+				thread.Interrupt(); // Thread.Abort is not supported on .NET (Core); the abort flag ends the search
 			}
 			if (commandHandler != null) {
 				commandHandler.Abort();

@@ -128,7 +128,7 @@ namespace NowhereProphet.Menu
         /// <summary>
         /// Wrapper for public function that decides whether to ask for confirmation or not.
         /// </summary>
-        private void StartNewGame()
+        public void StartNewGame()
         {
             if (Config.conferenceVersion) {
                 GameStats.ClearScope(GameStatsScope.Total);
