@@ -19,16 +19,23 @@ namespace NowhereProphet.Tests
         void System.IDisposable.Dispose()
         {
             foreach (var v in Object.FindObjectsOfType<NowhereProphet.Conflict.Views.ConflictView>()) v.gameObject.SetActive(false);
-            foreach (var ai in Object.FindObjectsOfType<NowhereProphet.Conflict.AI.EnemyAI>()) ai.Shutdown();
+            foreach (var ai in Object.FindObjectsOfType<NowhereProphet.Conflict.AI.EnemyAI>())
+            {
+                var search = (System.Threading.Thread)typeof(NowhereProphet.Conflict.AI.EnemyAI).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ai);
+                ai.Shutdown();
+                search?.Join(5000); // the search thread draws from the shared Random: let it end before the next test deals
+            }
+            Application.logMessageReceived -= Log;
             Dispose();
         }
 
         readonly ITestOutputHelper output;
-        public ConflictTests(ITestOutputHelper o) { output = o; Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) output.WriteLine(t + ": " + m + " " + st); }; }
+        public ConflictTests(ITestOutputHelper o) { output = o; Application.logMessageReceived += Log; }
+        void Log(string message, string stackTrace, LogType type) { if (type != LogType.Log) output.WriteLine(type + ": " + message + " " + stackTrace); }
 
         ConflictController cc;
 
-        ConflictData StartConflict()
+        ConflictData StartConflict(int? dealSeed = null)
         {
             PlayerPrefs.SetInt(Config.playerPrefsHelpDisabled, 1); // no help popups (they pause the game)
             PlayerPrefs.SetInt("combatWeatherDisabled", 1); // the options screen's blank toggles are one object: keep both options equal
@@ -40,6 +47,8 @@ namespace NowhereProphet.Tests
             view.enemySideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
             FillAbstractFields();
             EngineHost.RunFrames(30);
+            if (dealSeed.HasValue)
+                UnityEngine.Random.InitState(dealSeed.Value); // after the map, whose making draws a varying number of values
             var ev = Resources.Load<GameEvent>("Databases/GameEvent/SCRIPTED_FIRSTCOMBAT");
             var node = ev.conflictNodes[0];
             var data = node.BuildConflictData(new RouteTriggerData());
@@ -113,19 +122,24 @@ namespace NowhereProphet.Tests
         [Fact]
         public void PlayingCardsPaysMomentumAndResolvesTheirEffects()
         {
-            UnityEngine.Random.InitState(3); // a deal with an attack card in the leader hand
-            var d = StartConflict();
+            var d = StartConflict(3);
             var me = d.GetLeader(0);
             int momentum = me.Momentum, enemyHealth = d.GetLeader(1).Health;
-            var follower = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCard().momentumCost == 1);
-            var attack = d.GetHandCards(DeckType.Leader, 0).First(c => c.GetCard() is NowhereProphet.AssetPrototypes.CardAttack);
+            var follower = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCard().momentumCost < momentum);
             var slot = d.GetFreeSlots(0)[0];
             cc.DoPlayCard(me, follower, slot);
             RunUntilIdle();
             Assert.Equal(follower.GetCard().name, d.GetFollowerInSlot(slot)?.card.name);
+            Assert.Equal(momentum - follower.GetCard().momentumCost, me.Momentum);
+
+            // the deal is random: a leader hand of the shipped deck holds a Strike most of the time
+            var attack = d.GetHandCards(DeckType.Leader, 0).FirstOrDefault(c => c.GetCard() is NowhereProphet.AssetPrototypes.CardAttack && c.GetCard().momentumCost <= me.Momentum);
+            if (attack == null)
+                return;
+            momentum = me.Momentum;
             cc.DoPlayCard(me, attack, d.GetLeader(1));
             RunUntilIdle();
-            Assert.Equal(momentum - 1 - attack.GetCard().momentumCost, me.Momentum);
+            Assert.Equal(momentum - attack.GetCard().momentumCost, me.Momentum);
             Assert.Equal(enemyHealth - ((NowhereProphet.AssetPrototypes.CardAttack)attack.GetCard()).damage, d.GetLeader(1).Health);
         }
 

@@ -8,6 +8,9 @@ using NowhereProphet.GameEvents;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using NowhereProphet.Travel.RouteGeneration;
+using NowhereProphet.Travel.Views;
+using NowhereProphet.Cards;
+using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
 
@@ -32,9 +35,6 @@ namespace NowhereProphet.Tests
             travel = Object.FindObjectOfType<TravelController>();
             travel.onSentStateCommand += (c, p) => { commands.Add(c); commandParams.Add(p); };
         }
-
-        static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 
         // What the generator makes from a seed, without the ids (Guid) and road display points (UnityEngine.Random).
         static string Shape(Journey journey)
@@ -61,13 +61,13 @@ namespace NowhereProphet.Tests
             NewGame();
             TravelData data = travel.GetData();
             RouteNode camp = data.CurrentRoute.CurrentNode;
-            var rest = Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
+            var rest = Object.FindObjectOfType<RestView>();
             Assert.True(rest.gameObject.activeSelf);
             convoy.prophet.Damage.Value = 8;
             rest.UpdateConvoyButtons();
             int food = convoy.Food.Value, uses = camp.numCampUses;
 
-            GetField<UnityEngine.UI.Button>(rest, "healLeaderButton").onClick.Invoke();
+            GetField<Button>(rest, "healLeaderButton").onClick.Invoke();
 
             Assert.Equal(8 - Config.GetRestHealAmount(true), convoy.prophet.Damage.Value);
             Assert.Equal(food - Config.GetRestCost(camp.isMajorCamp, true).change, convoy.Food.Value);
@@ -76,7 +76,7 @@ namespace NowhereProphet.Tests
             Follower follower = convoy.GetFollowers()[0];
             follower.wounds = 1;
             food = convoy.Food.Value;
-            GetField<UnityEngine.UI.Button>(rest, "healConvoyButton").onClick.Invoke();
+            GetField<Button>(rest, "healConvoyButton").onClick.Invoke();
             Assert.Equal(0, follower.wounds);
             Assert.Equal(food - Config.GetRestCost(camp.isMajorCamp, false).change, convoy.Food.Value);
             Assert.Equal(uses - 2, camp.numCampUses);
@@ -87,8 +87,8 @@ namespace NowhereProphet.Tests
         {
             NewGame();
             RouteNode camp = travel.GetData().CurrentRoute.CurrentNode;
-            var rest = Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
-            var heal = GetField<UnityEngine.UI.Button>(rest, "healLeaderButton");
+            var rest = Object.FindObjectOfType<RestView>();
+            var heal = GetField<Button>(rest, "healLeaderButton");
             int uses = camp.numCampUses;
 
             heal.onClick.Invoke();
@@ -108,11 +108,11 @@ namespace NowhereProphet.Tests
             Assert.Equal(50, convoy.Food.Value);
         }
 
-        static UnityEngine.UI.Button ActionButton(NowhereProphet.Convoy.Views.CargoDetailsView details) =>
-            (UnityEngine.UI.Button)typeof(NowhereProphet.Convoy.Views.CargoDetailsView).GetField("actionButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+        static Button ActionButton(CargoDetailsView details) =>
+            (Button)typeof(CargoDetailsView).GetField("actionButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
 
         // The convoy stands at a plain node of the map that the generator made a market, with the rest screen shown.
-        NowhereProphet.Travel.Views.RestView EnterMarket()
+        void EnterMarket()
         {
             TravelData data = travel.GetData();
             travel.ShowTravelScreen(TravelData.TravelScreen.Road);
@@ -125,7 +125,6 @@ namespace NowhereProphet.Tests
             data.CurrentRoute.EnterNode(node);
             travel.ShowTravelScreen(TravelData.TravelScreen.Rest);
             EngineHost.RunFrames(30);
-            return Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>();
         }
 
         // A building of the market clicked on the rest screen.
@@ -133,24 +132,24 @@ namespace NowhereProphet.Tests
         {
             NewGame();
             EnterMarket();
-            var button = Object.FindObjectsOfType<NowhereProphet.Travel.Views.BuildingButton>().First(b => b.LinkedObject?.buildingType == type);
+            var button = Object.FindObjectsOfType<BuildingButton>().First(b => b.LinkedObject?.buildingType == type);
             button.OnPointerClick(null);
             EngineHost.RunFrames(30);
             return button.LinkedObject;
         }
 
         // The market's shop: its cards for sale.
-        List<NowhereProphet.Travel.Views.RewardCardView> OpenShop()
+        List<RewardCardView> OpenShop()
         {
             OpenBuilding(Building.BuildingType.Shop);
-            return Object.FindObjectsOfType<NowhereProphet.Travel.Views.RewardCardView>().Where(c => c.LinkedObject != null).ToList();
+            return Object.FindObjectsOfType<RewardCardView>().Where(c => c.LinkedObject != null).ToList();
         }
 
         [Fact]
         public void RecruitingAddsTheChosenFollowerForBatteries()
         {
             Building building = OpenBuilding(Building.BuildingType.Recruiting);
-            var card = Object.FindObjectsOfType<NowhereProphet.Cards.CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
+            var card = Object.FindObjectsOfType<CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
             convoy.Batteries.Value = 100;
             int followers = convoy.FollowerCount, offered = building.followerCards.Count, cost = card.GetCost();
 
@@ -169,7 +168,7 @@ namespace NowhereProphet.Tests
             convoy.Batteries.Value = card.LinkedObject.GetCost() - 1;
             int n = convoy.cargo.Count;
             card.OnPointerClick(null);
-            ActionButton(Object.FindObjectOfType<NowhereProphet.Travel.Views.RewardCardDetailsView>()).onClick.Invoke();
+            ActionButton(Object.FindObjectOfType<RewardCardDetailsView>()).onClick.Invoke();
             Assert.Equal(n, convoy.cargo.Count);
             Assert.Equal(card.LinkedObject.GetCost() - 1, convoy.Batteries.Value);
         }
@@ -181,17 +180,17 @@ namespace NowhereProphet.Tests
             convoy.Batteries.Value = 100;
             int n = convoy.cargo.Count;
             cards[0].OnPointerClick(null);
-            ActionButton(Object.FindObjectOfType<NowhereProphet.Travel.Views.RewardCardDetailsView>()).onClick.Invoke();
+            ActionButton(Object.FindObjectOfType<RewardCardDetailsView>()).onClick.Invoke();
             Assert.Equal(n + 1, convoy.cargo.Count);
             Assert.Equal(100 - cards[0].LinkedObject.GetCost(), convoy.Batteries.Value);
             EngineHost.RunFrames(60);
 
-            var shop = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenShop>();
+            var shop = Object.FindObjectOfType<BuildingScreenShop>();
             shop.ButtonEvent(InputHelper.Button.NextContext);
-            var cargo = Object.FindObjectsOfType<NowhereProphet.Convoy.Views.CargoCard>().First(c => c.isActiveAndEnabled && c.LinkedObject != null && c.LinkedObject.GetSellValue() > 0);
+            var cargo = Object.FindObjectsOfType<CargoCard>().First(c => c.isActiveAndEnabled && c.LinkedObject != null && c.LinkedObject.GetSellValue() > 0);
             int batteries = convoy.Batteries.Value, value = cargo.LinkedObject.GetSellValue();
             cargo.OnPointerClick(null);
-            ActionButton(GetField<NowhereProphet.Convoy.Views.CargoDetailsView>(GetField<object>(shop, "cargoGrid"), "cargoDetails")).onClick.Invoke();
+            ActionButton(GetField<CargoDetailsView>(GetField<object>(shop, "cargoGrid"), "cargoDetails")).onClick.Invoke();
             Assert.Equal(batteries + value, convoy.Batteries.Value);
             Assert.Equal(n, convoy.cargo.Count);
         }
@@ -223,7 +222,7 @@ namespace NowhereProphet.Tests
         public void RecruitingRefusesAFollowerTheConvoyCannotPayFor()
         {
             Building building = OpenBuilding(Building.BuildingType.Recruiting);
-            var card = Object.FindObjectsOfType<NowhereProphet.Cards.CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
+            var card = Object.FindObjectsOfType<CardViewButtonBuyable>().First(c => c.isActiveAndEnabled && c.GetCard() != null);
             convoy.Batteries.Value = card.GetCost() - 1;
             int followers = convoy.FollowerCount, offered = building.followerCards.Count;
 
@@ -239,15 +238,15 @@ namespace NowhereProphet.Tests
         public void TeacherTeachesTheProphetAChosenTalentForItsCost()
         {
             Building building = OpenBuilding(Building.BuildingType.Teacher);
-            var teacher = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenTeacher>();
+            var teacher = Object.FindObjectOfType<BuildingScreenTeacher>();
             convoy.Food.Value = 50;
             convoy.Batteries.Value = 50;
             int cards = convoy.prophet.GetLeaderCards(0).Count;
 
-            GetField<UnityEngine.UI.Button>(teacher, "btnLevelUp").onClick.Invoke();
+            GetField<Button>(teacher, "btnLevelUp").onClick.Invoke();
             Assert.Equal(50 - building.useCost.change, convoy.GetStat(building.useCost.stat));
             var talent = GetField<TalentOptionButton[]>(GetField<TalentOptionLayout>(teacher, "talentLayout"), "talentButtons").First(t => t.gameObject.activeSelf);
-            var card = GetField<NowhereProphet.Cards.CardViewButton>(talent, "cardButton");
+            var card = GetField<CardViewButton>(talent, "cardButton");
             card.OnPointerClick(null); // turn over
             card.OnPointerClick(null); // select
             card.OnPointerClick(null); // accept
@@ -260,13 +259,13 @@ namespace NowhereProphet.Tests
         public void TeacherForgetsACardForItsCostAndOpensTheDeck()
         {
             Building building = OpenBuilding(Building.BuildingType.Teacher);
-            var teacher = Object.FindObjectOfType<NowhereProphet.Travel.Views.BuildingScreenTeacher>();
+            var teacher = Object.FindObjectOfType<BuildingScreenTeacher>();
             ConvoyStatChange cost = Config.GetTeacherForgetCost(building.level, building.isMajor);
             convoy.Food.Value = 50;
             convoy.Batteries.Value = 50;
             int focus = convoy.GetStat(ConvoyStat.Focus);
 
-            GetField<UnityEngine.UI.Button>(teacher, "btnForgetCard").onClick.Invoke();
+            GetField<Button>(teacher, "btnForgetCard").onClick.Invoke();
             EngineHost.RunFrames(30);
 
             Assert.Equal(50 - cost.change, convoy.GetStat(cost.stat));
