@@ -160,6 +160,26 @@ namespace NowhereProphet.Tests
             Assert.Equal(LocaStrings.messageConflictCardIllegalTarget, Object.FindObjectOfType<ScreenMessageView>().messageText.text);
         }
 
+        // Job (issue 11): input on the views: a follower card dragged from the hand onto a free slot of the player's grid is played.
+        [Fact]
+        public void AFollowerCardDraggedOntoAFreeSlotIsPlayedThroughTheController()
+        {
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            int momentum = me.Momentum;
+            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCard().momentumCost <= momentum);
+            var slot = d.GetFreeSlots(0)[0];
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            card.baseView.OnBeginDrag(pointer);
+            slot.view.OnDrop(pointer);
+            card.baseView.OnEndDrag(pointer);
+            RunUntilIdle();
+
+            Assert.Equal(card.GetCard().name, d.GetFollowerInSlot(slot)?.card.name);
+            Assert.Equal(momentum - card.GetCard().momentumCost, me.Momentum);
+            Assert.DoesNotContain(card, d.GetHandCards(DeckType.Convoy, 0));
+        }
+
         // Job (issue 7): the player ends the turn; the AI plays legal actions on the enemy's turn until it ends it.
         [Fact]
         public void TheEnemyAIPlaysItsTurnAndEndsIt()
