@@ -110,6 +110,20 @@ public static class Program
             var recruits = new GameObject("RecruitCards", typeof(RectTransform), typeof(PaginatedCardBuyableView));
             recruits.transform.SetParent(recruiting.transform, false); // shown with its screen
             Set(recruiting, "paginatedCards", recruits.GetComponent<PaginatedCardBuyableView>());
+            var followers = new GameObject("Followers").AddComponent<FollowerView>();
+            var followerCards = new GameObject("FollowerCards", typeof(RectTransform), typeof(PaginatedFollowerViewInteractive));
+            followerCards.transform.SetParent(followers.transform, false); // shown with its screen, a grid of 3 x 2 cards
+            var followerCard = new GameObject("FollowerCard", typeof(RectTransform)).AddComponent<CardFollowerViewInteractive>(); // each card with its own rename button
+            var renameButton = new GameObject("RenameButton", typeof(RectTransform), typeof(Button));
+            renameButton.transform.SetParent(followerCard.transform, false);
+            Set(followerCard, "renameButton", renameButton.GetComponent<Button>());
+            foreach (var (field, value) in new (string, object)[] { ("fixedCardCount", true), ("numCardsX", 3), ("numCardsY", 2), ("elementPrefab", followerCard) })
+                typeof(PaginatedView<NowhereProphet.Convoy.Follower, CardFollowerViewInteractive>).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(followerCards.GetComponent<PaginatedFollowerViewInteractive>(), value);
+            Set(followers, "paginatedCards", followerCards.GetComponent<PaginatedFollowerViewInteractive>());
+            var prophetStats = new GameObject("ProphetStats", typeof(RectTransform)).AddComponent<OperatorStatsView>(); // the prophet screen's stats, with their own name label
+            var prophetName = new GameObject("Name", typeof(RectTransform), typeof(TextMeshProUGUI));
+            prophetName.transform.SetParent(prophetStats.transform, false);
+            Set(prophetStats, "nameText", prophetName.GetComponent<TextMeshProUGUI>());
             Set(new GameObject("GameEventView").AddComponent<GameEventView>(), "optionButtons", EventOptionButtons());
             var camp = new GameObject("CampBackground").AddComponent<CampBackgroundView>();
             Set(camp, "foregrounds", new[] { new GameObject("ForegroundLeft").AddComponent<Image>(), new GameObject("ForegroundRight").AddComponent<Image>() });

@@ -115,9 +115,6 @@ namespace NowhereProphet.Tests
             Assert.True(d.GetLeader(0).Health > 0);
         }
 
-        BoardCard Hand(ConflictData d, int side, string name) =>
-            d.GetHandCards(DeckType.Convoy, side).Concat(d.GetHandCards(DeckType.Leader, side)).First(c => c.GetCard().name == name);
-
         // Job: the player plays a follower card on an empty slot of their grid and an attack card on the enemy leader.
         [Fact]
         public void PlayingCardsPaysMomentumAndResolvesTheirEffects()
@@ -148,7 +145,7 @@ namespace NowhereProphet.Tests
         public void AnIllegalTargetIsRefusedWithItsMessage()
         {
             var d = StartConflict();
-            var card = Hand(d, 0, "Pilgrim");
+            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard()); // the deal is random: any follower card
             var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
             card.baseView.OnBeginDrag(pointer);
             d.GetFreeSlots(1)[0].view.OnDrop(pointer);
@@ -195,5 +192,114 @@ namespace NowhereProphet.Tests
             Assert.True(enemyActions.Count >= 2, "the AI played something before ending its turn");
             Assert.Equal(ConflictAction.ActionType.EndTurn, enemyActions[0].actionType); // the log is newest first
         }
-    }
+    
+        void Run(params NowhereProphet.Conflict.Commands.Command[] commands)
+        {
+            cc.StartCommandHandler(new NowhereProphet.Conflict.Commands.CommandList(commands.ToList()));
+            RunUntilIdle();
+        }
+
+        // Job: ending the turn starts the other side's: its momentum cap grows by Config's per-round step and refills; it draws a card.
+        [Fact]
+        public void TheNextTurnRefillsMomentumAndDrawsForTheNewSide()
+        {
+            var d = StartConflict();
+            var enemy = d.GetLeader(1);
+            var deck = d.GetDeck(DeckType.Convoy, 1);
+            int cap = enemy.MomentumCap, hand = deck.handCards.Count, pile = deck.drawPile.Count;
+            cc.DoEndTurn(d.GetLeader(0));
+            RunUntilIdle(); // the AI's first move comes in a later frame
+            Assert.Equal(1, d.GetActiveSide());
+            Assert.Equal(cap + Config.momentumCapPerRound, enemy.MomentumCap);
+            Assert.Equal(enemy.MomentumCap, enemy.Momentum);
+            Assert.Equal(hand + 1, deck.handCards.Count);
+            Assert.Equal(pile - 1, deck.drawPile.Count);
+        }
+
+        // Job: the enemy leader falls; the outcome popup's accept ends the conflict and its experience and food rewards reach the convoy.
+        [Fact]
+        public void AWinAppliesTheConflictsStatChangesToTheConvoy()
+        {
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            var enemy = d.GetLeader(1);
+            int xp = ConvoyHolder.Instance.prophet.Experience.Value, food = ConvoyHolder.Instance.GetStat(ConvoyStat.Food);
+            Run(new NowhereProphet.Conflict.Commands.ActionDoDamage(me, enemy, enemy.Health, DamageType.Blade));
+            Assert.Equal(ConflictState.ConflictOutcome, d.CurrentState);
+            Assert.Equal(ConflictOutcome.WinKill, d.CurrentOutcome);
+            int gained = d.ConflictStatChanges.Where(c => c.stat == ConvoyStat.Experience).Sum(c => c.change);
+            Assert.True(gained > 0);
+            int foodReward = d.ConflictRewards.Where(r => r.type == RewardCard.Type.StatChange && r.statChange.stat == ConvoyStat.Food).Sum(r => r.statChange.change);
+            Assert.True(foodReward > 0, "the first combat's won node rewards food");
+            foreach (var popup in Object.FindObjectsOfType<NowhereProphet.Conflict.Views.ConflictOutcomePopup>())
+                popup.AcceptOutcome(); // the shown copy; the view's blank template has no listener
+            Assert.Null(cc.GetData());
+            Assert.Equal(xp + gained, ConvoyHolder.Instance.prophet.Experience.Value);
+            Assert.Equal(food + foodReward, ConvoyHolder.Instance.GetStat(ConvoyStat.Food));
+        }
+
+        // Job: a hand card handed to the scrap power is discarded and replaced; the leader is spent until its next turn.
+        [Fact]
+        public void ScrappingACardDiscardsItDrawsAnotherAndSpendsTheLeader()
+        {
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            var scrap = me.boardPowers.First(p => p.IsScrapPower());
+            var deck = d.GetDeck(DeckType.Convoy, 0);
+            var card = deck.handCards[0];
+            int hand = deck.handCards.Count, momentum = me.Momentum;
+            cc.DoUsePower(me, scrap, card);
+            RunUntilIdle();
+            Assert.DoesNotContain(card, deck.handCards);
+            Assert.Contains(card, deck.discardPile);
+            Assert.Equal(hand, deck.handCards.Count);
+            Assert.Equal(momentum, me.Momentum);
+            Assert.False(me.isRefreshed);
+            Assert.False(me.CanUse(scrap));
+        }
+
+        // Job: Rally gives a follower Emboldened (+1 attack) for 2 turns; each end of its side's turn depletes it, the last removes it.
+        [Fact]
+        public void RallysBuffDepletesAtTurnEnds()
+        {
+            var d = StartConflict(3);
+            var me = d.GetLeader(0);
+            var leaderDeck = d.GetDeck(DeckType.Leader, 0);
+            var rally = new BoardCard(Resources.Load<NowhereProphet.AssetPrototypes.Card>("Cards/LeaderCard/Rally"), 0, DeckType.Leader);
+            var followerCard = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() < me.Momentum);
+            cc.DoPlayCard(me, followerCard, d.GetFreeSlots(0)[0]);
+            RunUntilIdle();
+            var follower = d.GetAllFollowersByOwner(0)[0];
+            int attack = follower.Attack;
+            Run(new NowhereProphet.Conflict.Commands.ActionAddCard(leaderDeck, rally, CardDeck.DeckTarget.Hand));
+            cc.DoPlayCard(me, rally, follower);
+            RunUntilIdle();
+            var buff = follower.GetBuffs().Single(b => b.buffLink.Asset.name == "Emboldened");
+            Assert.Equal(attack + 1, follower.Attack);
+            Assert.Equal(2, buff.duration);
+            Run(new NowhereProphet.Conflict.Commands.ActionDepleteBuff(follower, buff));
+            Assert.Equal(1, buff.duration);
+            cc.DoEndTurn(me);
+            RunUntilIdle(); // the AI's first move comes in a later frame
+            Assert.DoesNotContain(buff, follower.GetBuffs());
+            Assert.Equal(attack, follower.Attack);
+        }
+
+        // Job (issue 7): with a Strike in hand and the player leader in its reach, the AI plays the winning attack.
+        [Fact]
+        public void TheAITakesAMoveThatWinsAtOnce()
+        {
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            var enemy = d.GetLeader(1);
+            var strike = new BoardCard(Resources.Load<NowhereProphet.AssetPrototypes.Card>("Cards/LeaderCard/Strike"), 1, DeckType.Leader);
+            Run(new NowhereProphet.Conflict.Commands.ActionDoDamage(enemy, me, me.Health - 2, DamageType.Blade),
+                new NowhereProphet.Conflict.Commands.ActionAddCard(d.GetDeck(DeckType.Leader, 1), strike, CardDeck.DeckTarget.Hand));
+            cc.DoEndTurn(me);
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < 60000 && d.CurrentState != ConflictState.ConflictOutcome && d.GetActiveSide() != 0) { EngineHost.RunFrames(1); System.Threading.Thread.Sleep(2); }
+            Assert.Equal(0, me.Health);
+            Assert.Equal(ConflictOutcome.Loss, d.CurrentOutcome);
+        }
+}
 }
