@@ -45,7 +45,7 @@ public static class Program
 
         SceneManager.LoadScene(scene);
         int ran = EngineHost.RunFrames(frames);
-        Console.WriteLine($"Ran {ran} frames; {(EngineHost.QuitRequested ? "the game quit" : "the frame count was reached")}.");
+        Console.WriteLine($"Ran {ran} frames, now in scene {SceneManager.GetActiveScene().buildIndex} ({SceneManager.GetActiveScene().name}); {(EngineHost.QuitRequested ? "the game quit" : "the frame count was reached")}.");
         return 0;
     }
 
