@@ -301,5 +301,94 @@ namespace NowhereProphet.Tests
             Assert.Equal(0, me.Health);
             Assert.Equal(ConflictOutcome.Loss, d.CurrentOutcome);
         }
+
+        // Job: a follower moves on the grid and, on a later turn, attacks: armor absorbs damage first; a follower at 0 health dies.
+        [Fact]
+        public void AFollowerMovesThenAttacksThroughArmorAndKills()
+        {
+            var d = StartConflict(3);
+            var me = d.GetLeader(0);
+            var enemy = d.GetLeader(1);
+            cc.DoPlayCard(me, d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() <= me.Momentum), d.GetFreeSlots(0)[0]);
+            RunUntilIdle();
+            var follower = d.GetAllFollowersByOwner(0)[0];
+            Run(new NowhereProphet.Conflict.Commands.ActionExhaustFollower(follower, false)); // as the next turn's start does
+            var from = follower.Pos;
+            var slot = (GridSlot)d.GetFollowerAttackMoveTargets(follower, false, true).targetList.First(t => t is GridSlot);
+            cc.DoFollowerMove(me, follower, slot);
+            RunUntilIdle();
+            Assert.Equal(slot.Pos, follower.Pos);
+            Assert.Null(d.GetFollowerInSlot(d.GetGrid(0).GetSlot(from)));
+            Assert.True(follower.isExhausted);
+
+            Run(new NowhereProphet.Conflict.Commands.ActionExhaustFollower(follower, false),
+                new NowhereProphet.Conflict.Commands.ActionChangeArmor(enemy, 1, setToValue: true));
+            int health = enemy.Health;
+            cc.DoFollowerAttack(me, follower, enemy);
+            RunUntilIdle();
+            Assert.Equal(0, enemy.Armor);
+            Assert.Equal(health - (follower.Attack - 1), enemy.Health);
+            Assert.True(follower.isExhausted);
+
+            var victim = new BoardFollower((NowhereProphet.AssetPrototypes.CardFollower)d.GetDeck(DeckType.Convoy, 1).drawPile[0].GetCard(), 1);
+            Run(new NowhereProphet.Conflict.Commands.ActionSpawnFollower(victim),
+                new NowhereProphet.Conflict.Commands.ActionExhaustFollower(follower, false));
+            Run(new NowhereProphet.Conflict.Commands.ActionDoDamage(me, victim, victim.Health - 1, DamageType.Blade));
+            cc.DoFollowerAttack(me, follower, victim);
+            RunUntilIdle();
+            Assert.Equal(0, victim.Health);
+            Assert.DoesNotContain(victim, d.GetAllFollowersByOwner(1));
+        }
+
+        // Job: a card the leader cannot pay for is refused with the no-momentum message; nothing is paid.
+        [Fact]
+        public void ACardTheLeaderCannotPayForIsRefused()
+        {
+            var d = StartConflict();
+            var me = d.GetLeader(0);
+            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() > 0);
+            Run(new NowhereProphet.Conflict.Commands.ActionChangeMomentum(me, card.GetCost() - 1, relative: true)); // true sets the value
+            int momentum = me.Momentum;
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            card.baseView.OnBeginDrag(pointer);
+            d.GetFreeSlots(0)[0].view.OnDrop(pointer);
+            card.baseView.OnEndDrag(pointer);
+            RunUntilIdle();
+            Assert.Equal(momentum, me.Momentum);
+            Assert.Contains(card, d.GetHandCards(DeckType.Convoy, 0));
+            Assert.Empty(d.GetAllFollowersByOwner(0));
+            EngineHost.RunFrames(2);
+            Assert.Equal(LocaStrings.messageConflictCardNoMomentum, Object.FindObjectOfType<ScreenMessageView>().messageText.text);
+        }
+
+        // Job (issue 11): the end-turn button's click ends the player's turn through the controller.
+        [Fact]
+        public void ThePhaseButtonEndsTheTurn()
+        {
+            var d = StartConflict();
+            cc.view.conflictPhaseButton.ButtonClicked();
+            RunUntilIdle();
+            Assert.Equal(1, d.GetActiveSide());
+            Assert.Equal(ConflictAction.ActionType.EndTurn, d.GetLog().First(a => a != null && a.GetSide() == 0).actionType);
+        }
+
+        // Job (issue 11): a hand card dropped on the leader's scrap power is scrapped: discarded and replaced
+        // (DropWidgetScrap's events have no listener in the game: the drop lands on the power's view).
+        [Fact]
+        public void ACardDroppedOnTheScrapPowerIsScrapped()
+        {
+            var d = StartConflict();
+            var deck = d.GetDeck(DeckType.Convoy, 0);
+            var card = deck.handCards[0];
+            int hand = deck.handCards.Count;
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            card.baseView.OnBeginDrag(pointer);
+            d.GetLeader(0).boardPowers.First(p => p.IsScrapPower()).view.OnDrop(pointer);
+            card.baseView.OnEndDrag(pointer);
+            RunUntilIdle();
+            Assert.Contains(card, deck.discardPile);
+            Assert.Equal(hand, deck.handCards.Count);
+            Assert.False(d.GetLeader(0).isRefreshed);
+        }
 }
 }
