@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using Nortevik.Stats;
+using NowhereProphet.Conflict;
 using NowhereProphet.Convoy;
+using NowhereProphet.GameEvents;
+using NowhereProphet.GameEvents.Views;
 using NowhereProphet.Progress;
 using NowhereProphet.Save;
 using NowhereProphet.StateMachine;
@@ -61,6 +64,29 @@ namespace NowhereProphet.Tests
             stateMachine.ChangeState(GameStateCommand.StartEvent);
             EngineHost.RunFrames(30);
             Assert.Equal(GameStateName.TravelEvent, stateMachine.GetCurrentGameStateName());
+        }
+
+        [Fact]
+        public void AnAcceptedSurrenderOfferEndsTheConflictAsASurrender()
+        {
+            GameStateMachine stateMachine = StartGame(false);
+            GameEvent firstCombat = GameEventFactory.Instance.GetEventByUID("SCRIPTED_FIRSTCOMBAT");
+            stateMachine.ChangeState(GameStateCommand.StartEvent, new GameStateParamsGameEvent(firstCombat, new RouteTriggerData()));
+            EngineHost.RunFrames(30);
+            GameEventView view = Object.FindObjectOfType<GameEventView>();
+            view.SelectOption(0); // the first combat's text leads into its conflict
+            EngineHost.RunFrames(120);
+            Assert.Equal(GameStateName.Conflict, stateMachine.GetCurrentGameStateName());
+
+            ConflictController conflict = Object.FindObjectOfType<ConflictController>();
+            conflict.EnemyOfferSurrender(); // what the AI does when Config's surrender chance says so
+            EngineHost.RunFrames(60);
+            Assert.Equal(GameStateName.ConflictEvent, stateMachine.GetCurrentGameStateName());
+            view.SelectOption(0); // accept
+            EngineHost.RunFrames(60);
+
+            Assert.Equal(GameStateName.Conflict, stateMachine.GetCurrentGameStateName());
+            Assert.Equal(ConflictOutcome.WinSurrender, conflict.GetData().CurrentOutcome);
         }
 
         [Fact]
