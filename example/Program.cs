@@ -125,6 +125,9 @@ public static class Program
             prophetName.transform.SetParent(prophetStats.transform, false);
             Set(prophetStats, "nameText", prophetName.GetComponent<TextMeshProUGUI>());
             Set(new GameObject("GameEventView").AddComponent<GameEventView>(), "optionButtons", EventOptionButtons());
+            var conflictView = new GameObject("ConflictView").AddComponent<ConflictView>(); // one side view per side, each with its grid, leader and hands
+            conflictView.playerSideView = SideView("Player");
+            conflictView.enemySideView = SideView("Enemy");
             var camp = new GameObject("CampBackground").AddComponent<CampBackgroundView>();
             Set(camp, "foregrounds", new[] { new GameObject("ForegroundLeft").AddComponent<Image>(), new GameObject("ForegroundRight").AddComponent<Image>() });
             Set(camp, "charImage", Resources.LoadAll<Sprite>("Sprites/Camp").ToList());
@@ -155,6 +158,15 @@ public static class Program
         new GameObject("ScreenManager", typeof(ScreenManager));
         new GameObject("TooltipManager", typeof(TooltipManager));
         new GameObject("PauseMenu", typeof(PauseMenu)).SetActive(false);
+    }
+
+    static SideViewManager SideView(string side)
+    {
+        var view = new GameObject(side + "Side").AddComponent<SideViewManager>();
+        view.gridView = new GameObject(side + "Grid").AddComponent<GridViewManager>();
+        view.leaderView = new GameObject(side + "Leader").AddComponent<LeaderView>();
+        Own<DeckView>(view, "convoyHandView", "leaderHandView");
+        return view;
     }
 
     // Elements of their own ("field" or "field:ObjectName"), as each button or text of a real scene is its own object.

@@ -35,7 +35,7 @@ namespace NowhereProphet.Tests
 
         ConflictController cc;
 
-        ConflictData StartConflict(int? dealSeed = null)
+        ConflictData StartConflict(int? dealSeed = null, int conflictsBefore = 0)
         {
             PlayerPrefs.SetInt(Config.playerPrefsHelpDisabled, 1); // no help popups (they pause the game)
             PlayerPrefs.SetInt("combatWeatherDisabled", 1); // the options screen's blank toggles are one object: keep both options equal
@@ -47,6 +47,8 @@ namespace NowhereProphet.Tests
             view.enemySideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
             FillAbstractFields();
             EngineHost.RunFrames(30);
+            if (conflictsBefore > 0)
+                Nortevik.Stats.GameStats.Increment(Nortevik.Stats.GameStatsScope.Total, "ConflictsStarted", conflictsBefore);
             if (dealSeed.HasValue)
                 UnityEngine.Random.InitState(dealSeed.Value); // after the map, whose making draws a varying number of values
             var ev = Resources.Load<GameEvent>("Databases/GameEvent/SCRIPTED_FIRSTCOMBAT");
@@ -113,6 +115,27 @@ namespace NowhereProphet.Tests
             Assert.Equal(new[] { "Hound", "Hound", "Wolf", "Wolf" }, names);
             Assert.True(d.GetLeader(1).Health > 0);
             Assert.True(d.GetLeader(0).Health > 0);
+        }
+
+        // Job: from the second conflict of a game on, the player redraws the hand cards chosen in the mulligan.
+        [Fact]
+        public void TheMulliganRedrawsTheChosenCards()
+        {
+            var d = StartConflict(conflictsBefore: 1);
+            cc.EndPrep(); // the prep screen's start button
+            EngineHost.RunFrames(30);
+            RunUntilIdle();
+            Assert.Equal(ConflictState.MulliganSelect, d.CurrentState);
+            var hand = d.GetHandCards(DeckType.Convoy, 0);
+            int handSize = hand.Count;
+            var chosen = hand.Take(2).ToList();
+
+            cc.ResolveMulligan(chosen);
+            RunUntilIdle();
+
+            Assert.Equal(ConflictState.ActionPhase, d.CurrentState);
+            Assert.Equal(handSize, d.GetHandCards(DeckType.Convoy, 0).Count);
+            Assert.All(chosen, c => Assert.DoesNotContain(c, d.GetHandCards(DeckType.Convoy, 0)));
         }
 
         // Job: the player plays a follower card on an empty slot of their grid and an attack card on the enemy leader.
