@@ -38,14 +38,9 @@ namespace NowhereProphet.Tests
         ConflictData StartConflict(int? dealSeed = null, int conflictsBefore = 0)
         {
             PlayerPrefs.SetInt(Config.playerPrefsHelpDisabled, 1); // no help popups (they pause the game)
-            PlayerPrefs.SetInt("combatWeatherDisabled", 1); // the options screen's blank toggles are one object: keep both options equal
             Program.RegisterScenes();
             SceneManager.LoadScene(2);
             cc = Object.FindObjectOfType<ConflictController>();
-            var view = cc.view;
-            view.playerSideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
-            view.enemySideView = Distinct<NowhereProphet.Conflict.Views.SideViewManager>(2);
-            FillAbstractFields();
             EngineHost.RunFrames(30);
             if (conflictsBefore > 0)
                 Nortevik.Stats.GameStats.Increment(Nortevik.Stats.GameStatsScope.Total, "ConflictsStarted", conflictsBefore);
@@ -63,43 +58,6 @@ namespace NowhereProphet.Tests
         {
             EngineHost.RunFrames(2);
             for (int i = 0; i < max && cc.IsCommandHandlerBusy(); i++) EngineHost.RunFrames(1);
-        }
-
-        // A scene holds one side view per side, each with its own hands and grid; the host shares one blank per type.
-        static T Distinct<T>(int depth) where T : Component => (T)Distinct(typeof(T), depth);
-
-        static Component Distinct(System.Type type, int depth)
-        {
-            var comp = new GameObject(type.Name, typeof(RectTransform)).AddComponent(type);
-            if (depth > 0)
-                foreach (var f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                    if (f.FieldType.Assembly == type.Assembly && typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                        && !f.Name.Contains("refab") && !f.IsNotSerialized)
-                        f.SetValue(comp, Distinct(f.FieldType, depth - 1));
-            EngineHost.FillUnsetFields(comp.gameObject);
-            return comp;
-        }
-
-        // A scene sets fields of an abstract type (AbstractTransition...) to a concrete one; the host leaves them null.
-        static void FillAbstractFields()
-        {
-            var game = typeof(ConflictController).Assembly;
-            var added = new List<Component>();
-            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Cast<Component>().ToList())
-                foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                {
-                    var ft = f.FieldType;
-                    if (ft == typeof(Sprite[]) && ((Sprite[])f.GetValue(c))?.Length == 0)
-                        f.SetValue(c, Enumerable.Range(0, 5).Select(i => new Sprite()).ToArray());
-                    if (!ft.IsAbstract || !typeof(MonoBehaviour).IsAssignableFrom(ft) || f.GetValue(c) != null
-                        || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-                    var concrete = game.GetTypes().FirstOrDefault(t => !t.IsAbstract && ft.IsAssignableFrom(t));
-                    if (concrete == null) continue;
-                    var comp = new GameObject(concrete.Name, typeof(RectTransform)).AddComponent(concrete);
-                    f.SetValue(c, comp);
-                    added.Add(comp);
-                }
-            EngineHost.FillUnsetFields(added);
         }
 
         // Job: a conflict is set up from the data ConflictNodeData.BuildConflictData makes for Beast_Pack (first conflict: no mulligan).
@@ -389,7 +347,8 @@ namespace NowhereProphet.Tests
         public void ThePhaseButtonEndsTheTurn()
         {
             var d = StartConflict();
-            cc.view.conflictPhaseButton.ButtonClicked();
+            ((UnityEngine.UI.Button)typeof(NowhereProphet.Conflict.Views.ConflictPhaseButton).GetField("button", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(cc.view.conflictPhaseButton)).onClick.Invoke();
             RunUntilIdle();
             Assert.Equal(1, d.GetActiveSide());
             Assert.Equal(ConflictAction.ActionType.EndTurn, d.GetLog().First(a => a != null && a.GetSide() == 0).actionType);

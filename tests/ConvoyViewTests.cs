@@ -95,6 +95,63 @@ namespace NowhereProphet.Tests
             Assert.Equal(ConvoyHolder.Instance.cargo.OrderBy(c => c.GetHashCode()), shown.OrderBy(c => c.GetHashCode()));
         }
 
+        static T Field<T>(object view, string name) =>
+            (T)view.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+
+        // Job: on the cargo screen a luxury is shared for hope; the next cargo chosen shows its details.
+        [Fact]
+        public void SharingALuxuryGivesHopeAndTheNextCargoIsSelected()
+        {
+            RestView camp = StartGame();
+            ConvoyHolder convoy = ConvoyHolder.Instance;
+            var idol = Resources.Load<NowhereProphet.AssetPrototypes.ValuableData>("Databases/ValuableData/Luxury_Idol");
+            var luxury = new Valuable { value = 3, linkedTemplate = { Asset = idol } };
+            convoy.AddCargo(luxury);
+            convoy.Hope.Value = 1;
+            camp.OpenCargo();
+            EngineHost.RunFrames(60);
+            var grid = Field<CargoGridManager>(Object.FindObjectOfType<CargoView>(), "cargoGrid");
+            var pages = Object.FindObjectOfType<PaginatedCargoViewInteractive>();
+            CargoCard Shown(System.Func<Cargo, bool> match) => grid.GetAllCargoCardViews().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.LinkedObject != null && match(c.LinkedObject));
+            for (int page = 0; page < convoy.cargo.Count && Shown(c => c == luxury) == null; page++) { pages.ChangePage(1); EngineHost.RunFrames(60); }
+
+            Shown(c => c == luxury).OnPointerClick(null);
+            Field<Button>(Field<CargoDetailsView>(grid, "cargoDetails"), "actionButton").onClick.Invoke();
+            EngineHost.RunFrames(60);
+            Assert.Equal(4, convoy.Hope.Value);
+            Assert.DoesNotContain(luxury, convoy.cargo);
+
+            CargoCard next = Shown(c => true);
+            next.OnPointerClick(null);
+            Assert.Same(next, pages.GetCardView());
+        }
+
+        // Job: the prophet screen's level-up: the player pays the batteries and learns a chosen talent; the prophet gains a level.
+        [Fact]
+        public void TheProphetLevelsUpWithTheChosenTalent()
+        {
+            StartGame().OpenProphet();
+            EngineHost.RunFrames(30);
+            Operator prophet = ConvoyHolder.Instance.prophet;
+            prophet.Experience.Value = Config.GetXpForLevel(prophet.Level.Value + 1);
+            ConvoyHolder.Instance.Batteries.Value = Config.GetLevelUpBatteryCost(prophet.Level.Value + 1);
+            int level = prophet.Level.Value, cards = prophet.GetLeaderCards(0).Count;
+            Object.FindObjectOfType<OperatorDetailsOverview>().ShowTalentSelection();
+            EngineHost.RunFrames(30);
+            var levelling = Object.FindObjectOfType<OperatorDetailsLevelling>();
+
+            Field<Button>(levelling, "btnLevelUp").onClick.Invoke();
+            var talent = Field<TalentOptionButton[]>(Field<TalentOptionLayout>(levelling, "talentLayout"), "talentButtons").First(t => t.gameObject.activeSelf);
+            var card = Field<NowhereProphet.Cards.CardViewButton>(talent, "cardButton");
+            card.OnPointerClick(null); // turn over
+            card.OnPointerClick(null); // select
+            card.OnPointerClick(null); // accept
+
+            Assert.Equal(level + 1, prophet.Level.Value);
+            Assert.Equal(cards + 1, prophet.GetLeaderCards(0).Count);
+            Assert.Equal(0, ConvoyHolder.Instance.Batteries.Value);
+        }
+
         [Fact]
         public void TheProphetScreenShowsTheProphet()
         {

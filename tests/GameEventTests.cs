@@ -9,6 +9,7 @@ using NowhereProphet.GameEvents.Views;
 using NowhereProphet.StateMachine;
 using NowhereProphet.Travel;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace NowhereProphet.Tests
@@ -21,41 +22,29 @@ namespace NowhereProphet.Tests
         readonly List<GameStateCommand> commands = new List<GameStateCommand>();
         GameOverReason? ended;
 
-        // As GameController.Init + InitNewGame: factories, a new convoy, the event controller with its view.
+        GameStateMachine stateMachine;
+
+        // A new game in the game scene, as the host loads it.
         void NewGame()
         {
-            NameGenerator.Init();
-            new EquipmentFactory().Init();
-            new RewardFactory().Init();
-            new OperatorFactory().Init();
-            new EnemyFactory().Init();
-            var factory = new GameEventFactory();
-            factory.Init();
-            new FollowerFactory().Init();
-            GameObject game = new GameObject("GameController", typeof(GameEventController));
-            convoy = new GameObject("ConvoyHolder").AddComponent<ConvoyHolder>();
-            EngineHost.FillUnsetFields(game);
-            events = game.GetComponent<GameEventController>();
-            typeof(GameEventView).GetField("optionButtons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(Object.FindObjectOfType<GameEventView>(), Program.EventOptionButtons());
-            events.Init();
+            Program.RegisterScenes();
+            PlayerPrefs.SetInt("helpDisabled", 1); // no tutorial popup pauses the game
+            DataTransfer.Set("loadGame", false);
+            SceneManager.LoadScene(2);
+            EngineHost.RunFrames(120);
+            stateMachine = Object.FindObjectOfType<GameStateMachine>();
+            events = Object.FindObjectOfType<GameEventController>();
+            convoy = ConvoyHolder.Instance;
             events.onSentStateCommand += (c, p) => commands.Add(c);
             events.onEndGame += r => ended = r;
-            LoadoutClassData cls = DatabaseFactory.Instance.GetForGame<LoadoutClassDatabase>(string.Empty).GetDefault();
-            LoadoutConvoyData cvy = DatabaseFactory.Instance.GetForGame<LoadoutConvoyDatabase>(string.Empty).GetDefault();
-            convoy.CreateNewGameData(cls, cvy, GameMode.Campaign, Difficulty.Normal);
-            events.CreateNewGameData(cls);
-            factory.BuildData(events.GetData());
-            events.InitView();
             view = (GameEventView)events.GetScreen();
         }
 
-        // As TravelEventGameState: the event arrives with the state params, then the controller is activated.
+        // As the travel's road triggers an event: the state machine enters the event state.
         void Start(GameEvent gameEvent)
         {
-            events.SetContext(GameEventContext.Travel);
-            events.HandleStateParams(new GameStateParamsGameEvent(gameEvent, new RouteTriggerData()));
-            events.Activate();
+            stateMachine.ChangeState(GameStateCommand.StartEvent, new GameStateParamsGameEvent(gameEvent, new RouteTriggerData()));
+            EngineHost.RunFrames(30);
         }
 
         static GameEvent Shipped(string id) => GameEventFactory.Instance.GetEventByUID(id);
@@ -176,6 +165,8 @@ namespace NowhereProphet.Tests
             Assert.True(buttons[2].gameObject.activeSelf && buttons[2].interactable);
             Assert.False(buttons[3].gameObject.activeSelf);
 
+            view.SelectOption(2); // the plain option ends the event
+            EngineHost.RunFrames(30);
             convoy.Food.Value++;
             Start(ConditionalEvent("VOW_TAKEN", convoy.Food.Value));
             Assert.True(buttons[1].interactable);

@@ -72,10 +72,10 @@ namespace NowhereProphet.Tests
 
             Press("changeClass");
             Assert.IsType<LoadoutClassScreen>(CurrentScreen);
-            Press("SelectClass");
+            Press("selectButton");
             Press("changeConvoy");
             Assert.IsType<LoadoutConvoyScreen>(CurrentScreen);
-            Press("SelectConvoy");
+            Press("selectButton");
             Assert.IsType<LoadoutOverviewScreen>(CurrentScreen);
             Press("renameButton");
             var rename = (SimpleTextInputPopup)ScreenManager.Instance.GetTopOverlay();
@@ -176,6 +176,31 @@ namespace NowhereProphet.Tests
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.Equal(30, Application.targetFrameRate);
             Assert.Equal(Screen.resolutions[0].width, Screen.width);
+        }
+
+        // Job: the speeds and the tooltip delay chosen in Options are what Options shows when opened again; Credits loads its scene.
+        [Fact]
+        public void OptionsOpenedAgainKeepTheChosenValuesAndCreditsLoadsItsScene()
+        {
+            MenuController menu = OpenMenu();
+            menu.ShowOptions();
+            EngineHost.RunFrames(60);
+            menu.optionsScreen.SetTextSpeed(3);
+            menu.optionsScreen.SetEnemyCardSpeed(4);
+            menu.optionsScreen.SetTooltipDelay(4);
+            menu.GoBack();
+            EngineHost.RunFrames(60);
+            menu.ShowOptions();
+            EngineHost.RunFrames(60);
+
+            Assert.Equal(0.25f, PlayerPrefs.GetFloat("textRevealSpeed"));
+            Assert.Equal(0.25f, PlayerPrefs.GetFloat("enemyCardSpeed"));
+            Assert.Equal(0f, PlayerPrefs.GetFloat("tooltipDelay"));
+            Assert.Equal(3f, Get<Slider>(menu.optionsScreen, "textSpeedSlider").value);
+
+            menu.optionsScreen.ShowCredits();
+            EngineHost.RunFrames(120);
+            Assert.Equal(Config.creditsScene, SceneManager.GetActiveScene().buildIndex);
         }
 
         [Fact]

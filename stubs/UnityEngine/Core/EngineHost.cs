@@ -22,9 +22,9 @@ namespace UnityEngine
         static readonly List<DestroyEntry> destroys = new List<DestroyEntry>();
         static readonly Dictionary<int, SceneEntry> scenes = new Dictionary<int, SceneEntry>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
-        static readonly Dictionary<Type, Component> blanks = new Dictionary<Type, Component>();
         static readonly HashSet<Type> startClasses = new HashSet<Type>();
-        static readonly HashSet<(Type, string)> unsetFields = new HashSet<(Type, string)>();
+        static readonly Dictionary<(Type, string), object> sceneValues = new Dictionary<(Type, string), object>();
+        static readonly Dictionary<Type, Type[]> blankWith = new Dictionary<Type, Type[]>();
         static readonly List<Component> held = new List<Component>();
         static readonly HashSet<Object> destroying = new HashSet<Object>();
         static int holdDepth;
@@ -41,9 +41,12 @@ namespace UnityEngine
         // Classes that only the scene holding them has (a scene's controllers): a field of such a type in another scene stays unset.
         public static void RegisterStartClasses(params Type[] types) => startClasses.UnionWith(types);
 
-        // A serialized field that the scenes leave empty (an optional element the views check for null).
-        public static void RegisterUnsetField(Type type, string field) => unsetFields.Add((type, field));
-        public static void ClearScenes() => scenes.Clear();
+        // A serialized value that the scenes give each object of a type (a class: the field's element is of that class);
+        // null: the scenes leave it empty (an optional element the views check for null).
+        public static void RegisterSceneValue(Type type, string field, object value) => sceneValues[(type, field)] = value;
+
+        // The components that a scene element of a type has beside it on its object.
+        public static void RegisterBlankWith(Type type, params Type[] with) => blankWith[type] = with;
 
         public static bool Frame()
         {
@@ -82,7 +85,7 @@ namespace UnityEngine
             foreach (var go in gameObjects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             foreach (var w in otherObjects) if (w.TryGetTarget(out var o)) o.destroyed = true;
             gameObjects.Clear(); behaviours.Clear(); otherObjects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
-            blanks.Clear(); held.Clear(); destroying.Clear();
+            held.Clear(); destroying.Clear();
             holdDepth = 0; inFrame = loading = false; pendingLoad = null; QuitRequested = false;
             activeScene = new Scene(-1, "");
             Time.Reset();
@@ -421,7 +424,6 @@ namespace UnityEngine
             destroys.RemoveAll(d => d.obj.destroyed);
             activeScene = new Scene(index, scene.name);
             Time.LevelLoaded();
-            blanks.Clear();
             BeginHold();
             try
             {
@@ -432,21 +434,31 @@ namespace UnityEngine
             finally { EndHold(); }
         }
 
-        // A blank UI object, under a parent of its own on a canvas, as scene elements are.
-        static GameObject Blank(string name)
+        // A blank UI object, under a parent of its own on a canvas, as scene elements are (under the object that holds it, if any).
+        static GameObject Blank(string name, Transform holder = null)
         {
             var go = new GameObject(name, typeof(RectTransform));
-            go.transform.SetParent(new GameObject(name + " (parent)", typeof(Canvas)).transform, false);
+            var parent = new GameObject(name + " (parent)", typeof(Canvas)).transform;
+            parent.SetParent(holder, false);
+            go.transform.SetParent(parent, false);
             return go;
         }
 
-        public static void FillUnsetFields(GameObject root) => FillUnsetFields(root.GetComponentsInChildren<Component>(true));
+        // The project's concrete class that an abstract field holds in a scene.
+        static Type Concrete(Type abstractType) => abstractType.Assembly.GetTypes()
+            .Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && abstractType.IsAssignableFrom(t)).OrderBy(t => t.Name).FirstOrDefault();
 
-        public static void FillUnsetFields(IEnumerable<Component> components)
+        static void FillUnsetFields(List<Component> components)
         {
             BeginHold();
             try
             {
+                // the one-of-a-kind objects the scene holds on their own (its screens, controllers, managers) are shared by the fields that name their type;
+                // any other element (button, text, slider, image, view...) is the field's own, on an object under the one that holds the field
+                var assigned = new HashSet<object>(components.SelectMany(c => Serializer.SerializedFields(c.GetType()).Select(f => f.GetValue(c)))
+                    .SelectMany(v => v is IList list && !(v is string) ? list.Cast<object>() : new[] { v }).Where(v => v is Component));
+                var placed = components.Where(c => c.GetType().Assembly != Serializer.StubAssembly && !assigned.Contains(c)).ToList();
+                var holders = new Dictionary<Component, Component>();
                 var queue = new Queue<Component>(components);
                 var seen = new HashSet<Component>();
                 while (queue.Count > 0)
@@ -455,7 +467,13 @@ namespace UnityEngine
                     if (comp is Transform || !seen.Add(comp) || comp.destroyed || (comp.m_GameObject?.m_IsPrefabAsset ?? false)) continue;
                     foreach (var f in Serializer.SerializedFields(comp.GetType()))
                     {
-                        if (f.GetValue(comp) != null || unsetFields.Contains((f.DeclaringType, f.Name)) || unsetFields.Contains((comp.GetType(), f.Name))) continue;
+                        var current = f.GetValue(comp);
+                        if ((sceneValues.TryGetValue((comp.GetType(), f.Name), out var given) || sceneValues.TryGetValue((f.DeclaringType, f.Name), out given)) && !(given is Type))
+                        {
+                            if (given != null && (current == null || current is Array empty && empty.Length == 0)) f.SetValue(comp, given);
+                            continue;
+                        }
+                        if (current != null) continue;
                         var ft = f.FieldType;
                         object value = null;
                         if (ft == typeof(GameObject)) value = Blank(f.Name);
@@ -465,18 +483,22 @@ namespace UnityEngine
                         else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && !ft.IsAbstract
                                  && (ft.IsSerializable || ft == typeof(AnimationCurve) || ft == typeof(Gradient)) && ft.GetConstructor(Type.EmptyTypes) != null)
                             value = Activator.CreateInstance(ft); // a serializable class field is never null in a loaded scene
-                        else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
+                        else if (typeof(Component).IsAssignableFrom(ft) && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
                         {
-                            if (!blanks.TryGetValue(ft, out var blank) || blank.destroyed)
-                                blank = blanks[ft] = gameObjects.Where(g => !g.destroyed && !g.m_IsPrefabAsset).SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType() == ft);
-                            if (blank == null && !startClasses.Contains(ft))
+                            value = placed.FirstOrDefault(c => !c.destroyed && (c.GetType() == ft || ft.IsAbstract && ft.IsInstanceOfType(c)));
+                            for (var holder = comp; value == null && holder != null; holder = holders.TryGetValue(holder, out var up) ? up : null)
+                                if (ft.IsInstanceOfType(holder)) value = holder; // an element naming the type of what holds it points there
+                            var type = given as Type ?? (ft.IsAbstract ? Concrete(ft) : ft);
+                            if (value == null && type != null && !startClasses.Contains(type))
                             {
-                                var go = Blank(ft.Name);
-                                blank = go.AddComponent(ft);
-                                blanks[ft] = blank;
+                                // a prefab is an object of its own, copied whole with its elements when instantiated
+                                var go = Blank(f.Name, f.Name.Contains("refab") ? null : comp.transform);
+                                foreach (var with in blankWith.TryGetValue(type, out var companions) ? companions : Type.EmptyTypes) go.AddComponent(with);
+                                var own = go.AddComponent(type);
+                                holders[own] = comp;
                                 foreach (var added in go.GetComponents<Component>()) queue.Enqueue(added);
+                                value = own;
                             }
-                            value = blank;
                         }
                         if (value != null) f.SetValue(comp, value);
                     }

@@ -39,6 +39,10 @@ namespace NowhereProphet.GameEvents.Views {
             outcomeAcceptButton.onClick.AddListener(AcceptOutcome);
         }
 
+        // The scene's one event screen is shown again for each event: removing the overlay keeps it.
+        public override void OnKill(ScreenParams screenParams) {
+        }
+
         public void DisplayHeaderImage(Sprite sprite) {
             headerImage.sprite = sprite;
             headerImage.gameObject.SetActive(sprite != null);
