@@ -1,16 +1,12 @@
 using NowhereProphet.AssetPrototypes;
 
-namespace NowhereProphet
-{
-    public static class StatKeys
-    {
-        public static string GetCardKey(Card card)
-        {
+namespace NowhereProphet{
+    public static class StatKeys{
+        public static string GetCardKey(Card card){
             return card.name;
         }
 
-        public static string GetCardFactionPlayed(Faction faction)
-        {
+        public static string GetCardFactionPlayed(Faction faction){
             return "CardFactionPlayed_" + faction;
         }
     }

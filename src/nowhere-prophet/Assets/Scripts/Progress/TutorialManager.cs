@@ -40,27 +40,27 @@ namespace NowhereProphet.Progress
 		// Shows the topics not seen yet; with force they show even when help is switched off.
 		public static bool ShowHelp(string[] topicNames, bool force = false)
 		{
-			if (!force && !IsHelpEnabled())
+			if(!force && !IsHelpEnabled())
 				return false;
 
 			List<string> unseen = new List<string>(topicNames.Length);
 			for (int i = 0; i < topicNames.Length; i++)
 			{
-				if (!string.IsNullOrEmpty(topicNames[i]) && !HasSeenTutorial(topicNames[i]) && !unseen.Contains(topicNames[i]))
+				if(!string.IsNullOrEmpty(topicNames[i]) && !HasSeenTutorial(topicNames[i]) && !unseen.Contains(topicNames[i]))
 					unseen.Add(topicNames[i]);
 			}
 
-			if (unseen.Count == 0)
+			if(unseen.Count == 0)
 				return false;
 
-			if (openPopup != null)
+			if(openPopup != null)
 			{
 				openPopup.AddContent(unseen.ToArray());
 				return true;
 			}
 
 			HelpTutorialPopup[] popups = Resources.FindObjectsOfTypeAll<HelpTutorialPopup>();
-			if (popups.Length == 0 || ScreenManager.Instance == null)
+			if(popups.Length == 0 || ScreenManager.Instance == null)
 				return false;
 
 			openPopup = popups[0];
