@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using NowhereProphet.Conflict;
 using NowhereProphet.Conflict.Views;
+using NowhereProphet.Travel.Views;
 
 namespace NowhereProphet.Convoy.Views {
     public class FollowerQuickView : UnityEngine.EventSystems.UIBehaviour {
