@@ -1,6 +1,7 @@
-using NowhereProphet.Help;
 namespace NowhereProphet.Views
 {
+    using Help;
+    using Menu;
     using UnityEngine;
     using UnityEngine.UI;
     using TMPro;
