@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Nortevik.ScriptableObjectDatabase;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
@@ -49,16 +50,21 @@ namespace NowhereProphet.Tests
 
         static GameEvent Shipped(string id) => GameEventFactory.Instance.GetEventByUID(id);
 
+        // What the event screen shows.
+        string Text => ((TMPro.TextMeshProUGUI)typeof(GameEventView).GetField("descriptionText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).text;
+
+        static string Loc(string key) => Nortevik.Localization.Localizer.Get(key, true);
+
         [Fact]
         public void EventShowsItsFirstTextAndTheChosenOptionAppliesTheOutcomeThenEnds()
         {
             NewGame();
             int food = convoy.Food.Value;
             Start(Shipped("ABANDONED_CART"));
-            Assert.Equal("intro", view.CurrentNode.Id);
+            Assert.Equal(Loc("EVENT_ABANDONEDCART_INTRO"), Text);
 
             view.SelectOption(0);
-            Assert.Equal("take", view.CurrentNode.Id);
+            Assert.Equal(Loc("EVENT_ABANDONEDCART_TAKE"), Text);
             Assert.Equal(food, convoy.Food.Value);
             view.AcceptOutcome();
             Assert.Equal(food + 3, convoy.Food.Value);
@@ -67,6 +73,24 @@ namespace NowhereProphet.Tests
 
             view.SelectOption(0);
             Assert.Equal(new[] { GameStateCommand.EndEvent }, commands);
+        }
+
+        // Job: the scene's one event screen shows the next event too.
+        [Fact]
+        public void TheNextEventIsShownOnTheEventScreenAfterTheFirstEnds()
+        {
+            NewGame();
+            Start(Shipped("ABANDONED_CART"));
+            view.SelectOption(1);
+            EngineHost.RunFrames(30);
+            Assert.Equal(GameStateName.Travel, stateMachine.GetCurrentGameStateName());
+
+            Start(Shipped("RIVER_CROSSING"));
+
+            Assert.Same(view, ScreenManager.Instance.GetTopOverlay());
+            Assert.True(view.gameObject.activeInHierarchy);
+            Assert.Equal(Loc("EVENT_RIVERCROSSING_INTRO"), Text);
+            Assert.True(OptionButtons()[0].gameObject.activeSelf);
         }
 
         [Fact]
@@ -86,50 +110,176 @@ namespace NowhereProphet.Tests
             NewGame();
             Start(Shipped("RIVER_CROSSING"));
             view.SelectOption(0);
-            Follower picked = view.TempFollowers[0];
+            Follower picked = events.GetData().GetTempFollower(0);
             Assert.NotNull(picked);
-            Assert.Contains(picked.name, view.CurrentText);
+            Assert.Contains(picked.name, Text);
         }
 
         [Fact]
         public void SkillCheckPassesOrFailsByItsChance()
         {
             NewGame();
+            events.GetData().rnd = new System.Random(1);
             var seen = new HashSet<string>();
             for (int run = 0; run < 12 && seen.Count < 2; run++)
             {
                 int food = convoy.Food.Value, hope = convoy.Hope.Value;
                 Start(Shipped("RIVER_CROSSING"));
                 view.SelectOption(0);
-                string outcome = view.CurrentNode.Id;
-                seen.Add(outcome);
+                Follower picked = events.GetData().GetTempFollower(0);
+                string shown = Text;
                 view.AcceptOutcome();
-                if (outcome == "success")
+                if (shown.Contains("ford"))
+                {
+                    seen.Add("success");
                     Assert.Equal(hope + 2, convoy.Hope.Value);
+                }
                 else
                 {
-                    Assert.Equal("failure", outcome);
+                    seen.Add("failure");
+                    Assert.Equal(Loc("EVENT_RIVERCROSSING_FAILURE").Replace("#name#", picked.name), shown);
                     Assert.Equal(food - 2, convoy.Food.Value);
-                    Assert.True(view.TempFollowers[0].wounds > 0);
+                    Assert.True(picked.wounds > 0);
                 }
                 view.SelectOption(0);
+                EngineHost.RunFrames(30);
             }
             Assert.Equal(2, seen.Count);
         }
 
+        ConflictController Conflict => Object.FindObjectOfType<ConflictController>();
+
+        // The conflict's leader of a side falls; the player accepts the outcome popup.
+        void EndConflictWithTheFallOf(int side)
+        {
+            ConflictData conflict = Conflict.GetData();
+            Leader fallen = conflict.GetLeader(side);
+            Conflict.StartCommandHandler(new NowhereProphet.Conflict.Commands.CommandList(new List<NowhereProphet.Conflict.Commands.Command>
+                { new NowhereProphet.Conflict.Commands.ActionDoDamage(conflict.GetLeader(1 - side), fallen, fallen.Health, DamageType.Blade) }));
+            for (int i = 0; i < 600 && conflict.CurrentState != ConflictState.ConflictOutcome; i++) EngineHost.RunFrames(1);
+            foreach (var popup in Object.FindObjectsOfType<NowhereProphet.Conflict.Views.ConflictOutcomePopup>())
+                if (popup.gameObject.activeInHierarchy && popup.name.EndsWith("(Clone)")) popup.AcceptOutcome(); // the shown copy of the view's popup
+            EngineHost.RunFrames(120);
+        }
+
+        // Job: an event's conflict node starts the conflict; when the conflict is won and the node leads on, the event carries on.
         [Fact]
         public void ConflictNodeStartsAConflictAndAWinCarriesTheEventOn()
         {
             NewGame();
+            Start(Shipped("SCRIPTED_FIRSTCOMBAT"));
+            view.SelectOption(0);
+            EngineHost.RunFrames(120);
+            Assert.Equal(GameStateName.Conflict, stateMachine.GetCurrentGameStateName());
+
+            EndConflictWithTheFallOf(1);
+
+            Assert.Equal(GameStateName.TravelEvent, stateMachine.GetCurrentGameStateName());
+            Assert.Equal(Loc("EVENT_FIRSTCOMBAT_WON"), Text);
+        }
+
+        // Job: a won conflict whose node leads nowhere shows the outcome's text and the convoy's changes on the event screen.
+        [Fact]
+        public void AWonConflictShowsItsOutcomeOnTheEventScreen()
+        {
+            NewGame();
             Start(Shipped("BEAST_AMBUSH"));
             view.SelectOption(0);
-            Assert.Equal(new[] { GameStateCommand.StartConflict }, commands);
+            EngineHost.RunFrames(120);
 
-            events.HandleStateParams(new GameStateParamsGameEvent(ConflictOutcome.WinKill));
-            events.Activate();
-            Assert.Equal("won", view.CurrentNode.Id);
+            EndConflictWithTheFallOf(1);
+
+            Assert.StartsWith(LocaStrings.conflictOutcomeWinFull, Text);
+            Assert.False(OptionButtons()[0].gameObject.activeSelf);
+            ((UnityEngine.UI.Button)typeof(GameEventView).GetField("outcomeAcceptButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).onClick.Invoke();
+            EngineHost.RunFrames(60);
+            Assert.Equal(GameStateName.Travel, stateMachine.GetCurrentGameStateName());
+        }
+
+        // Job: a lost conflict (the prophet falls) leads to the death event, which ends the game in the end scene.
+        [Fact]
+        public void ALostConflictEndsTheGameInTheEndScene()
+        {
+            NewGame();
+            Start(Shipped("SCRIPTED_FIRSTCOMBAT"));
+            view.SelectOption(0);
+            EngineHost.RunFrames(120);
+
+            EndConflictWithTheFallOf(0);
+            Assert.Equal(Loc("EVENT_KILLED_INTRO"), Text);
+            view.SelectOption(0);
+            EngineHost.RunFrames(300);
+
+            Assert.Equal(GameOverReason.Destroyed, ended);
+            Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
+            EngineHost.RunFrames(120);
+            string stats = ((TMPro.TextMeshProUGUI)typeof(NowhereProphet.Views.GameStatsView).GetField("labels", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Object.FindObjectOfType<NowhereProphet.Views.GameStatsView>())).text; // the end screen's stats read as English
+            Assert.Contains("Conflicts won", stats);
+            Assert.DoesNotContain("GAMESTAT", stats);
+        }
+
+        // The player leaves the camp and travels the first road, as the map's clicks do, until an event or the next node.
+        void TravelTheFirstRoad()
+        {
+            Object.FindObjectOfType<NowhereProphet.Travel.Views.RestView>().LeaveRest();
+            EngineHost.RunFrames(30);
+            TravelData data = Object.FindObjectOfType<TravelController>().GetData();
+            RouteNode target = data.CurrentRoute.CurrentNode.GetOutgoingNodes()[0];
+            var node = Object.FindObjectsOfType<NowhereProphet.Travel.Views.RouteNodeView>().First(v => v.LinkedObject == target);
+            var click = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            node.OnPointerClick(click);
+            node.OnPointerClick(click);
+            for (int i = 0; i < 3000 && stateMachine.GetCurrentGameStateName() != GameStateName.TravelEvent; i++) EngineHost.RunFrames(1);
+        }
+
+        // Job: a hungry convoy on the road meets the starving warning; its option ends the event.
+        [Fact]
+        public void AStarvingConvoyIsWarnedOnTheRoad()
+        {
+            NewGame();
+            convoy.Food.Value = 0;
+            convoy.GetData().hunger = 10; // days without food
+            Random.InitState(0);
+            TravelTheFirstRoad();
+
+            Assert.Equal(Loc("EVENT_STARVING_INTRO"), Text);
             view.SelectOption(0);
             Assert.Equal(GameStateCommand.EndEvent, commands[commands.Count - 1]);
+            Assert.Null(ended);
+        }
+
+        // Job: a convoy with no food and no followers left starves on the road: the game ends.
+        [Fact]
+        public void AConvoyWithNoFoodAndNoFollowersStarvesAndTheGameEnds()
+        {
+            NewGame();
+            convoy.Food.Value = 0;
+            foreach (Follower follower in convoy.GetFollowers().ToArray())
+                convoy.AddWound(follower, 10);
+            TravelTheFirstRoad();
+
+            Assert.Equal(Loc("EVENT_STARVED_INTRO"), Text);
+            view.SelectOption(0);
+            EngineHost.RunFrames(300);
+            Assert.Equal(GameOverReason.Starved, ended);
+            Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
+        }
+
+        // Rule (FORTIFIED_CAMP's fight): a fortification's conflict rewards, for each faction the map gives its forts:
+        // a follower reward holds followers of that faction, whatever rarity it rolls.
+        [Fact]
+        public void AFortificationsFollowerRewardHoldsFollowersOfItsFaction()
+        {
+            NewGame();
+            foreach (Faction faction in new[] { Faction.Beast, Faction.Bandit })
+                for (int seed = 0; seed < 60; seed++)
+                {
+                    Random.InitState(seed);
+                    foreach (RewardCard card in Factory<RewardFactory>.Instance.GetConflictRewards(faction, 1 + seed % 6, true, false))
+                        if (card.type == RewardCard.Type.Follower)
+                            Assert.All(card.followerCards, f => Assert.Equal(faction, ((CardFollower)f.Asset).primaryFaction));
+                }
         }
 
         UnityEngine.UI.Button[] OptionButtons() =>
@@ -203,7 +353,7 @@ namespace NowhereProphet.Tests
             int food = convoy.Food.Value;
 
             Start(gameEvent);
-            Assert.Equal("intro", view.CurrentNode.Id);
+            Assert.Equal(Loc("EVENT_ABANDONEDCART_INTRO"), Text);
             view.SelectOption(0);
             view.AcceptOutcome();
             Assert.Equal(food + 3, convoy.Food.Value);

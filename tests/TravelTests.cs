@@ -210,7 +210,8 @@ namespace NowhereProphet.Tests
             travel.StartTravel();
             EngineHost.RunFrames(60 * (before.GetRoadTo(route.EndNode).numSteps + 4));
             var view = Object.FindObjectOfType<NowhereProphet.GameEvents.Views.GameEventView>();
-            Assert.Equal("arrival", view.CurrentNode.Id);
+            Assert.Equal(Nortevik.Localization.Localizer.Get("EVENT_JOURNEYEND_INTRO", true), ((TMPro.TextMeshProUGUI)typeof(NowhereProphet.GameEvents.Views.GameEventView)
+                .GetField("descriptionText", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).text);
             view.SelectOption(0);
             EngineHost.RunFrames(120);
 

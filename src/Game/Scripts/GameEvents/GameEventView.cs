@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using NowhereProphet.AssetPrototypes;
 using NowhereProphet.Conflict;
 using NowhereProphet.Convoy;
@@ -22,13 +23,6 @@ namespace NowhereProphet.GameEvents.Views {
 
         private GameEventControllerData data;
 
-        public TextNodeData CurrentNode { get; private set; }
-        public string CurrentText { get; private set; }
-        public Follower[] TempFollowers { get; private set; }
-        public ConflictOutcome ConflictOutcome { get; private set; }
-        public FactionData OutcomeFaction { get; private set; }
-        public List<ConvoyStatChange> OutcomeStatChanges { get; private set; }
-
         public void Init(GameEventControllerData data) {
             this.data = data;
 
@@ -36,7 +30,10 @@ namespace NowhereProphet.GameEvents.Views {
                 int index = i;
                 optionButtons[i].onClick.AddListener(() => SelectOption(index));
             }
-            outcomeAcceptButton.onClick.AddListener(AcceptOutcome);
+            outcomeAcceptButton.onClick.AddListener(() => {
+                AcceptOutcome();
+                SelectOption(0); // past the conflict's outcome the event goes on
+            });
         }
 
         // The scene's one event screen is shown again for each event: removing the overlay keeps it.
@@ -49,12 +46,7 @@ namespace NowhereProphet.GameEvents.Views {
         }
 
         public void DisplayGameEventNode(TextNodeData nodeData) {
-            CurrentNode = nodeData;
-            OutcomeFaction = null;
-            OutcomeStatChanges = null;
-            CurrentText = textBuilder.BuildText(nodeData, data);
-            descriptionText.text = CurrentText;
-            UpdateFollowerPreview();
+            descriptionText.text = textBuilder.BuildText(nodeData, data);
 
             Follower[] tempFollowers = data.GetTempFollowers();
             for (int i = 0; i < optionButtons.Length; i++) {
@@ -72,11 +64,15 @@ namespace NowhereProphet.GameEvents.Views {
             outcomeAcceptButton.gameObject.SetActive(false);
         }
 
+        // The outcome's full text and the stat changes, written as the conflict's outcome popup writes them.
         public void DisplayConflictOutcome(ConflictOutcome outcome, FactionData factionData, List<ConvoyStatChange> statChanges) {
-            CurrentNode = null;
-            ConflictOutcome = outcome;
-            OutcomeFaction = factionData;
-            OutcomeStatChanges = statChanges;
+            string text = outcome == ConflictOutcome.Loss ? LocaStrings.conflictOutcomeLoseFull
+                : outcome == ConflictOutcome.WinSurrender ? LocaStrings.conflictOutcomeSurrenderFull : LocaStrings.conflictOutcomeWinFull;
+            if (statChanges != null && statChanges.Count > 0) {
+                text += "\n" + string.Join(", ", statChanges.Select(c => c.stat == ConvoyStat.Experience
+                    ? "+" + c.change + " " + LocaStrings.GetNameForConvoyStat(ConvoyStat.Experience) : c.GetIconDescription(true)));
+            }
+            descriptionText.text = text;
 
             for (int i = 0; i < optionButtons.Length; i++) {
                 optionButtons[i].gameObject.SetActive(false);
@@ -84,8 +80,8 @@ namespace NowhereProphet.GameEvents.Views {
             outcomeAcceptButton.gameObject.SetActive(true);
         }
 
+        // The event screen shows no follower cards: the temp followers appear in the text only.
         public void UpdateFollowerPreview() {
-            TempFollowers = data.GetTempFollowers();
         }
 
         public void SelectOption(int index) {
