@@ -10,7 +10,6 @@ namespace NowhereProphet.Conflict.Commands {
 
     public readonly BoardToken source;
     public readonly BoardToken target;
-    public readonly ChangeHealthSource changeSource;
     readonly IBoardTokenDamageable targetDamageable;
     readonly bool healFull;
     int amount;
@@ -20,7 +19,6 @@ namespace NowhereProphet.Conflict.Commands {
       this.target = target;
       this.targetDamageable = target as IBoardTokenDamageable;
       this.amount = amount;
-      this.changeSource = changeSource;
     }
 
     public ActionChangeHealth(BoardToken source, BoardToken target, bool healFull) {
@@ -28,7 +26,6 @@ namespace NowhereProphet.Conflict.Commands {
       this.target = target;
       this.targetDamageable = target as IBoardTokenDamageable;
       this.healFull = healFull;
-      this.changeSource = ChangeHealthSource.Misc;
     }
 
     public override bool CanBeExecuted(ConflictData data) {

@@ -6,11 +6,9 @@ namespace NowhereProphet.Conflict.Commands {
   public class ActionConvoyStatChange : Command {
 
     public readonly ConvoyStatChange change;
-    public readonly BoardToken source;
 
     public ActionConvoyStatChange(ConvoyStatChange change, BoardToken source) {
       this.change = change;
-      this.source = source;
     }
 
     public override bool CanBeExecuted(ConflictData data) {

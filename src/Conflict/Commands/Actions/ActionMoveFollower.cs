@@ -10,7 +10,6 @@ namespace NowhereProphet.Conflict.Commands {
     public readonly GridPos targetPos;
     public readonly bool isForcedMove;
     public readonly bool allowOccupiedTarget;
-    GridPos startPos;
 
     public ActionMoveFollower(BoardFollower follower, GridPos targetPos, bool isForcedMove, bool allowOccupiedTarget = false) {
       this.follower = follower;
@@ -33,7 +32,6 @@ namespace NowhereProphet.Conflict.Commands {
     }
 
     protected override void ChangeState(ConflictData data, CommandList commands) {
-      startPos = follower.Pos;
       data.PutFollowerIntoPos(follower, targetPos, allowOccupiedTarget);
       if (!isForcedMove) {
         commands.AddInterruptCommand(new ActionExhaustFollower(follower, true));

@@ -9,7 +9,6 @@ namespace NowhereProphet.Travel.RouteGeneration
         private System.Random rnd;
 
         private Voronoi voronoi;
-        private List<RouteSketchRegion> regions;
         private RouteMapConfig config;
 
         private RouteSketch sketch;
@@ -30,7 +29,6 @@ namespace NowhereProphet.Travel.RouteGeneration
         public void SetData(Voronoi voronoi, List<RouteSketchRegion> regions, RouteMapConfig config)
         {
             this.voronoi = voronoi;
-            this.regions = regions;
             this.config = config;
         }
 

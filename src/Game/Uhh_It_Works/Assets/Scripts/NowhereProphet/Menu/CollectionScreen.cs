@@ -11,15 +11,12 @@ namespace NowhereProphet.Menu
 {
     public class CollectionScreen : AbstractScreenController
     {
-        private MenuController controller;
-
         [SerializeField] private PaginatedCardView cardGrid;
         [SerializeField] private TextMeshProUGUI numClasses;
         [SerializeField] private TextMeshProUGUI numConvoys;
 
         public void Init(MenuController controller)
         {
-            this.controller = controller;
             gameObject.SetActive(false);
 
             cardGrid.Init();

@@ -4,7 +4,6 @@ namespace NowhereProphet.Progress
     {
         public enum PlayerType
         {
-            Other,
             Player,
             Friend,
         }
@@ -19,7 +18,6 @@ namespace NowhereProphet.Progress
             public int classIndex;
         }
 
-        public string name;
         public Row[] rows;
     }
 }
