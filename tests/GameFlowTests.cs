@@ -1,13 +1,19 @@
 using System.Collections.Generic;
+using System.Linq;
 using Nortevik.Stats;
 using NowhereProphet.Conflict;
 using NowhereProphet.Convoy;
 using NowhereProphet.GameEvents;
 using NowhereProphet.GameEvents.Views;
+using NowhereProphet.Menu;
 using NowhereProphet.Progress;
 using NowhereProphet.Save;
 using NowhereProphet.StateMachine;
+using NowhereProphet.Travel;
+using NowhereProphet.Travel.Views;
+using NowhereProphet.Views;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -24,6 +30,31 @@ namespace NowhereProphet.Tests
             SceneManager.LoadScene(2);
             EngineHost.RunFrames(120);
             return Object.FindObjectOfType<GameStateMachine>();
+        }
+
+        // From the camp, the road to the first next node taken on the map (two clicks on the node) until the convoy is there.
+        static RouteNode TravelTheFirstRoad()
+        {
+            TravelData data = Object.FindObjectOfType<TravelController>().GetData();
+            Object.FindObjectOfType<RestView>().LeaveRest();
+            EngineHost.RunFrames(30);
+            RouteNode target = data.CurrentRoute.CurrentNode.GetOutgoingNodes()[0];
+            RouteNodeView view = Object.FindObjectsOfType<RouteNodeView>().First(v => v.LinkedObject == target);
+            view.OnPointerClick(new PointerEventData(EventSystem.current));
+            view.OnPointerClick(new PointerEventData(EventSystem.current));
+            for (int i = 0; i < 3000 && data.CurrentRoute.CurrentNode != target; i++) EngineHost.RunFrames(1);
+            EngineHost.RunFrames(60);
+            return target;
+        }
+
+        // The pause menu's way back to the menu, then the main menu's Continue.
+        static void LeaveAndContinue()
+        {
+            ScreenManager.Instance.pauseMenu.ShowPause();
+            ScreenManager.Instance.pauseMenu.ReturnToMenu();
+            EngineHost.RunFrames(60);
+            Object.FindObjectOfType<MenuController>().mainMenuScreen.ResumeGame();
+            EngineHost.RunFrames(120);
         }
 
         [Fact]
@@ -51,6 +82,34 @@ namespace NowhereProphet.Tests
             Assert.Equal(GameStateName.Travel, stateMachine.GetCurrentGameStateName());
             Assert.Equal(prophet, ConvoyHolder.Instance.prophet.name);
         }
+
+        // Job: leaving the game during a conflict and continuing resumes that conflict with the same hands and board.
+        [Fact]
+        public void ContinuingResumesTheConflictInProgressWithTheSameHandsAndBoard()
+        {
+            StartGame(false);
+            TravelTheFirstRoad(); // the first road leads to the first combat
+            UnityEngine.Random.InitState(3); // the deal
+            Object.FindObjectOfType<GameEventView>().SelectOption(0);
+            EngineHost.RunFrames(120);
+            ConflictController controller = Object.FindObjectOfType<ConflictController>();
+            ConflictData conflict = controller.GetData();
+            Leader me = conflict.GetLeader(0);
+            controller.DoPlayCard(me, conflict.GetHandCards(DeckType.Convoy, 0).First(c => c.GetCost() <= me.Momentum), conflict.GetFreeSlots(0)[0]);
+            for (int i = 0; i < 600 && controller.IsCommandHandlerBusy(); i++) EngineHost.RunFrames(1);
+            string before = HandsAndBoard(conflict);
+
+            LeaveAndContinue();
+
+            Assert.Equal(GameStateName.Conflict, Object.FindObjectOfType<GameStateMachine>().GetCurrentGameStateName());
+            Assert.True(SaveFileWriter.SaveFileExists(Config.conflictDataSaveName)); // the name the backups and the Options' delete-save use
+            Assert.Equal(before, HandsAndBoard(Object.FindObjectOfType<ConflictController>().GetData()));
+        }
+
+        static string HandsAndBoard(ConflictData conflict) => string.Join(";", new[] { 0, 1 }.Select(side =>
+            string.Join(",", conflict.GetHandCards(DeckType.Convoy, side).Concat(conflict.GetHandCards(DeckType.Leader, side)).Select(c => c.GetCard().name))
+            + "|" + string.Join(",", conflict.GetAllFollowersByOwner(side).Select(f => f.card.name + f.Pos + f.Health))
+            + "|" + conflict.GetLeader(side).Health + "/" + conflict.GetLeader(side).Momentum));
 
         [Fact]
         public void TheStateMachineTakesOnlyTheTransitionsOfItsTable()

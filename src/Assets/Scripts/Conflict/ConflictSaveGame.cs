@@ -1,16 +1,13 @@
+using NowhereProphet.Save;
+
 namespace NowhereProphet.Conflict
 {
     // Save game of a running conflict. The conflict's state lives in ConflictData's raw data and is written as its serialized state.
-    public class ConflictSaveGame : ISaveGame
+    public class ConflictSaveGame : SaveGame<ConflictData>
     {
         public ConflictSaveGame()
         {
-            encrypt = false;
-        }
-
-        public ConflictSaveGame(ConflictData data) : this()
-        {
-            saveObject = data;
+            name = Config.conflictDataSaveName;
         }
 
         protected override void Serialize()

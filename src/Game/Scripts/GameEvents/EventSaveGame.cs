@@ -1,18 +1,12 @@
-using JsonFx.Json;
 using NowhereProphet.GameEvents;
 
 namespace NowhereProphet.Save
 {
-    public class EventSaveGame : ISaveGame
+    public class EventSaveGame : SaveGame<GameEventControllerData>
     {
         public EventSaveGame()
         {
             name = "eventData";
-        }
-
-        protected override void Deserialize()
-        {
-            saveObject = JsonReader.Deserialize<GameEventControllerData>(decrypted);
         }
     }
 }

@@ -1,18 +1,12 @@
-using JsonFx.Json;
 using NowhereProphet.Travel;
 
 namespace NowhereProphet.Save
 {
-    public class JourneySaveGame : ISaveGame
+    public class JourneySaveGame : SaveGame<Journey>
     {
         public JourneySaveGame()
         {
             name = "journeyData";
-        }
-
-        protected override void Deserialize()
-        {
-            saveObject = JsonReader.Deserialize<Journey>(decrypted);
         }
     }
 }

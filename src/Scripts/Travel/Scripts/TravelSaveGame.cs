@@ -1,18 +1,12 @@
-using JsonFx.Json;
 using NowhereProphet.Travel;
 
 namespace NowhereProphet.Save
 {
-    public class TravelSaveGame : ISaveGame
+    public class TravelSaveGame : SaveGame<TravelData>
     {
         public TravelSaveGame()
         {
             name = "travelData";
-        }
-
-        protected override void Deserialize()
-        {
-            saveObject = JsonReader.Deserialize<TravelData>(decrypted);
         }
     }
 }

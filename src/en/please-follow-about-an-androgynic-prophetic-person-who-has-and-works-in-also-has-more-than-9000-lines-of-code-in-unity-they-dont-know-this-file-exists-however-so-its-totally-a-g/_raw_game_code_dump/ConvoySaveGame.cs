@@ -1,18 +1,12 @@
-using JsonFx.Json;
 using NowhereProphet.Convoy;
 
 namespace NowhereProphet.Save
 {
-    public class ConvoySaveGame : ISaveGame
+    public class ConvoySaveGame : SaveGame<ConvoyData>
     {
         public ConvoySaveGame()
         {
             name = Config.convoyDataSaveName;
-        }
-
-        protected override void Deserialize()
-        {
-            saveObject = JsonReader.Deserialize<ConvoyData>(decrypted);
         }
     }
 }

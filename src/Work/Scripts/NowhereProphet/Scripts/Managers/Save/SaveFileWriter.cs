@@ -9,7 +9,7 @@ namespace NowhereProphet.Save
         const string saveExtension = ".sav";
         const string backupExtension = ".bak";
 
-        static string GetFilePath(string saveName, bool backup)
+        public static string GetFilePath(string saveName, bool backup)
         {
             return Application.persistentDataPath + "/" + saveName + (backup ? backupExtension : saveExtension);
         }
