@@ -83,6 +83,20 @@ namespace NowhereProphet.Tests
             Assert.Equal(prophet, ConvoyHolder.Instance.prophet.name);
         }
 
+        // Job: Continue after a road puts the convoy at the node it reached, with the roads on from it.
+        [Fact]
+        public void ContinuingAfterARoadPutsTheConvoyAtTheNodeItReached()
+        {
+            StartGame(false);
+            RouteNode reached = TravelTheFirstRoad();
+
+            LeaveAndContinue();
+
+            Route route = Object.FindObjectOfType<TravelController>().GetData().CurrentRoute;
+            Assert.Equal(reached.guid, route.CurrentNode?.guid);
+            Assert.Equal(reached.GetOutgoingNodes().Select(n => n.guid), route.CurrentNode.GetOutgoingNodes().Select(n => n?.guid));
+        }
+
         // Job: leaving the game during a conflict and continuing resumes that conflict with the same hands and board.
         [Fact]
         public void ContinuingResumesTheConflictInProgressWithTheSameHandsAndBoard()

@@ -8,5 +8,12 @@ namespace NowhereProphet.Save
         {
             name = "travelData";
         }
+
+        // After the load the routes hold UIDs: connect them to the loaded nodes and roads.
+        protected override void Deserialize()
+        {
+            base.Deserialize();
+            Data.CurrentRoute.RelinkNodes();
+        }
     }
 }
