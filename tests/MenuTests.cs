@@ -203,6 +203,26 @@ namespace NowhereProphet.Tests
             Assert.Equal(Config.creditsScene, SceneManager.GetActiveScene().buildIndex);
         }
 
+        // Job: the tooltip delay chosen in Options holds in the game scene and, after a restart, from the program's start on.
+        [Fact]
+        public void TheTooltipDelayChosenInOptionsHoldsInTheGameAndAfterARestart()
+        {
+            MenuController menu = OpenMenu();
+            menu.ShowOptions();
+            EngineHost.RunFrames(60);
+            menu.optionsScreen.SetTooltipDelay(4); // instant
+            StartGame();
+            Assert.Equal(0f, TooltipManager.Instance.DelayTime);
+
+            EngineHost.Reset(); // the program ends; its next start reads the kept settings again
+            Program.RegisterScenes();
+            SceneManager.LoadScene(0);
+            EngineHost.RunFrames(120);
+
+            Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+            Assert.Equal(0f, TooltipManager.Instance.DelayTime);
+        }
+
         [Fact]
         public void TheHelpArchiveShowsItsPages()
         {

@@ -24,6 +24,8 @@ namespace NowhereProphet.Views
         private void Awake()
         {
             Instance = this;
+            if (PlayerPrefs.HasKey("tooltipDelay"))
+                DelayTime = PlayerPrefs.GetFloat("tooltipDelay");
             cardTooltip.Init();
             HideTooltip();
             HideCardLegend();
