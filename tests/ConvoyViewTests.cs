@@ -5,6 +5,7 @@ using NowhereProphet.Travel.Views;
 using NowhereProphet.Views;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -110,20 +111,54 @@ namespace NowhereProphet.Tests
             convoy.Hope.Value = 1;
             camp.OpenCargo();
             EngineHost.RunFrames(60);
-            var grid = Field<CargoGridManager>(Object.FindObjectOfType<CargoView>(), "cargoGrid");
-            var pages = Object.FindObjectOfType<PaginatedCargoViewInteractive>();
-            CargoCard Shown(System.Func<Cargo, bool> match) => grid.GetAllCargoCardViews().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.LinkedObject != null && match(c.LinkedObject));
-            for (int page = 0; page < convoy.cargo.Count && Shown(c => c == luxury) == null; page++) { pages.ChangePage(1); EngineHost.RunFrames(60); }
 
-            Shown(c => c == luxury).OnPointerClick(null);
-            Field<Button>(Field<CargoDetailsView>(grid, "cargoDetails"), "actionButton").onClick.Invoke();
+            CargoDetailsView details = SelectCargo(luxury);
+            Field<Button>(details, "actionButton").onClick.Invoke();
             EngineHost.RunFrames(60);
             Assert.Equal(4, convoy.Hope.Value);
             Assert.DoesNotContain(luxury, convoy.cargo);
 
-            CargoCard next = Shown(c => true);
+            CargoCard next = ShownCargoCard(c => true);
             next.OnPointerClick(null);
-            Assert.Same(next, pages.GetCardView());
+            Assert.Same(next, Object.FindObjectOfType<PaginatedCargoViewInteractive>().GetCardView());
+        }
+
+        static CargoGridManager CargoGrid => Field<CargoGridManager>(Object.FindObjectOfType<CargoView>(), "cargoGrid");
+
+        static CargoCard ShownCargoCard(System.Func<Cargo, bool> match) =>
+            CargoGrid.GetAllCargoCardViews().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.LinkedObject != null && match(c.LinkedObject));
+
+        // On the open cargo screen: the pages turned until the cargo's card shows, and the card clicked; its details.
+        static CargoDetailsView SelectCargo(Cargo cargo)
+        {
+            for (int page = 0; page < ConvoyHolder.Instance.cargo.Count && ShownCargoCard(c => c == cargo) == null; page++)
+            {
+                Object.FindObjectOfType<PaginatedCargoViewInteractive>().ChangePage(1);
+                EngineHost.RunFrames(60);
+            }
+            ShownCargoCard(c => c == cargo).OnPointerClick(null);
+            return Field<CargoDetailsView>(CargoGrid, "cargoDetails");
+        }
+
+        // Job: trashing a valuable on the cargo screen gives the convoy what the screen's offer shows.
+        [Fact]
+        public void TrashingAValuableGivesWhatTheCargoScreenOffers()
+        {
+            RestView camp = StartGame();
+            ConvoyHolder convoy = ConvoyHolder.Instance;
+            Valuable scrap = convoy.cargo.OfType<Valuable>().First(v => v.valuableType == Valuable.ValuableType.Trash); // the loadout's Trash_Scrap
+            camp.OpenCargo();
+            EngineHost.RunFrames(60);
+            CargoDetailsView details = SelectCargo(scrap);
+            TextMeshProUGUI offer = Field<TextMeshProUGUI>(details, "valueDescription");
+            string offered = offer.gameObject.activeSelf ? offer.text : null;
+            int batteries = convoy.Batteries.Value;
+
+            Field<Button>(details, "actionButton").OnPointerClick(new PointerEventData(EventSystem.current)); // a click: a button that is not interactable does nothing
+            EngineHost.RunFrames(60);
+
+            int gained = convoy.Batteries.Value - batteries;
+            Assert.Equal(offered, gained != 0 ? LocaStrings.GetNumIconForConvoyStatChange(ConvoyStat.Batteries, gained) : null);
         }
 
         // Job: the prophet screen's level-up: the player pays the batteries and learns a chosen talent; the prophet gains a level.

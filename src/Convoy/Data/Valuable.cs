@@ -42,6 +42,12 @@ namespace NowhereProphet.Convoy
             return value;
         }
 
+        // Trashing a valuable pays nothing (ConvoyHolder.TrashCargo pays for equipment only).
+        public override int GetTrashValue()
+        {
+            return 0;
+        }
+
         public override int GetSellValue()
         {
             switch (valuableType)
