@@ -126,7 +126,7 @@ namespace NowhereProphet.Tests
         public void AnIllegalTargetIsRefusedWithItsMessage()
         {
             var d = StartConflict();
-            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard()); // the deal is random: any follower card
+            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() <= d.GetLeader(0).Momentum); // the deal is random: any follower card it can pay for
             var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
             card.baseView.OnBeginDrag(pointer);
             d.GetFreeSlots(1)[0].view.OnDrop(pointer);

@@ -23,8 +23,13 @@ namespace NowhereProphet.Tests
             Environment.SetEnvironmentVariable("NWP_RESOURCES", Path.Combine(dir.FullName, "Resources"));
         }
 
+        // What the game logged as an exception: a job runs through without one.
+        protected readonly System.Collections.Generic.List<string> exceptions = new System.Collections.Generic.List<string>();
+        void CollectException(string message, string stackTrace, LogType type) { if (type == LogType.Exception) exceptions.Add(message + "\n" + stackTrace); }
+
         protected EngineTestBase()
         {
+            Application.logMessageReceived += CollectException;
             data = Path.Combine(Path.GetTempPath(), "nwp-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("NWP_DATA_PATH", data);
@@ -42,8 +47,10 @@ namespace NowhereProphet.Tests
 
         public void Dispose()
         {
+            Application.logMessageReceived -= CollectException;
             EngineHost.Reset();
             Directory.Delete(data, true);
+            Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
         }
     }
 }
