@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_InputField (TextMesh Pro package): keeps its text (cut to characterLimit) and content type, shows it on its text component; change and end-of-edit events are invoked. Characters are not validated by content type.
+// Stand-in for TMPro.TMP_InputField (TextMesh Pro package): keeps its text (cut to characterLimit) and content type, shows it on its text component; a change invokes onValueChanged. Characters are not validated by content type.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -8,7 +8,7 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard }
 
         [System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [System.Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -19,15 +19,11 @@ namespace TMPro
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private string m_Text = "";
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
 
-        public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
-        public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = value < 0 ? 0 : value; text = m_Text; } }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
         public bool isFocused { get; private set; }
 
@@ -51,7 +47,6 @@ namespace TMPro
         {
             if (!isFocused) return;
             isFocused = false;
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         public override void OnDeselect(BaseEventData eventData)

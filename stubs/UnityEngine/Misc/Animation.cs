@@ -43,7 +43,6 @@ namespace UnityEngine
         private readonly List<AnimationState> states = new List<AnimationState>();
 
         public AnimationClip clip { get => m_Animation; set => m_Animation = value; }
-        public bool isPlaying => States.Exists(s => s.Running);
 
         public AnimationState this[string name] => States.Find(s => s.name == name);
 

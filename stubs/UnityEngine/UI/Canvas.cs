@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Canvas, CanvasGroup, CanvasRenderer and RenderMode (Unity engine): values are kept; nothing is drawn.
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0 }
 
     public class Canvas : Behaviour
     {
@@ -31,12 +31,10 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         private Color m_Color = Color.white;
-        private Mesh m_Mesh;
 
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
         public float GetAlpha() => m_Color.a;
         public void SetColor(Color color) { m_Color = color; }
-        public Color GetColor() => m_Color;
 
         // The material the Graphic on this object renders with.
         public Material GetMaterial()
@@ -44,7 +42,5 @@ namespace UnityEngine
             var graphic = GetComponent<UI.Graphic>();
             return graphic != null ? graphic.material : null;
         }
-
-        public void SetMesh(Mesh mesh) { m_Mesh = mesh; }
     }
 }

@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public enum Type { Simple = 0 }
 
         [SerializeField] private Sprite m_Sprite;
         [System.NonSerialized] private Sprite m_OverrideSprite;
@@ -24,10 +24,8 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get => m_Texture; set { m_Texture = value; SetAllDirty(); } }
-        public Rect uvRect { get => m_UVRect; set { m_UVRect = value; SetVerticesDirty(); } }
         public override Texture mainTexture => m_Texture != null ? m_Texture : s_WhiteTexture;
     }
 }

@@ -9,13 +9,7 @@ namespace UnityEngine
 
         private Material() { }
         internal Material(string name) { this.name = name; }
-        public Material(Material source)
-        {
-            name = source.name;
-            m_Ints = new Dictionary<string, int>(source.m_Ints);
-        }
 
         public void SetInt(string name, int value) => m_Ints[name] = value;
-        public int GetInt(string name) => m_Ints.TryGetValue(name, out var v) ? v : 0;
     }
 }

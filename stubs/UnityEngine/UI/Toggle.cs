@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_IsOn;
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         private void Set(bool value, bool notify)
         {

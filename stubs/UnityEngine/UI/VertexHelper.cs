@@ -9,7 +9,6 @@ namespace UnityEngine.UI
         private readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount => m_Verts.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
 
@@ -32,7 +31,5 @@ namespace UnityEngine.UI
             AddTriangle(start, start + 1, start + 2);
             AddTriangle(start + 2, start + 3, start);
         }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
     }
 }

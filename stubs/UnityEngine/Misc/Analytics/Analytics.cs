@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok = 0, NotInitialized = 1, AnalyticsDisabled = 2 }
+    public enum AnalyticsResult { Ok = 0, AnalyticsDisabled = 2 }
 
     public static class Analytics
     {

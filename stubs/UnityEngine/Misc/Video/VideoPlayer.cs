@@ -34,7 +34,6 @@ namespace UnityEngine.Video
         public bool canSetDirectAudioVolume => true;
 
         public void SetDirectAudioVolume(ushort trackIndex, float volume) => directVolumes[trackIndex] = Mathf.Clamp01(volume);
-        public float GetDirectAudioVolume(ushort trackIndex) => directVolumes.TryGetValue(trackIndex, out var v) ? v : 1f;
 
         public void Play()
         {
