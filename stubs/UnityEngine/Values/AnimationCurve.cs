@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AnimationCurve and UnityEngine.Keyframe (Unity engine): Hermite curve evaluation, clamped at the ends.
 using System;
-using System.Linq;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -12,12 +11,6 @@ namespace UnityEngine
         [DataMember] public float value;
         [DataMember] public float inTangent;
         [DataMember] public float outTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable, DataContract]
@@ -26,14 +19,6 @@ namespace UnityEngine
         [DataMember(Name = "keys")] Keyframe[] m_Keys = new Keyframe[0];
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Keys.Clone();
-            set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
-        }
-        public int length => m_Keys.Length;
 
         public float Evaluate(float time)
         {
@@ -49,18 +34,6 @@ namespace UnityEngine
             float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
             return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * a.outTangent * dt
                  + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * b.inTangent * dt;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 }

@@ -1,8 +1,6 @@
-// Stand-in for UnityEngine.Space, RuntimePlatform and SystemLanguage (Unity engine): plain enums with Unity's values.
+// Stand-in for UnityEngine.RuntimePlatform and SystemLanguage (Unity engine): plain enums with Unity's values.
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public enum RuntimePlatform
     {
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, WebGLPlayer = 17

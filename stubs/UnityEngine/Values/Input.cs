@@ -3,29 +3,17 @@ namespace UnityEngine
 {
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetKey(string name) => false;
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyDown(string name) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetKeyUp(string name) => false;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool anyKey => false;
         public static bool anyKeyDown => false;
         public static Vector3 mousePosition => Vector3.zero;
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2
+        Return = 13, Escape = 27, Space = 32,
+        C = 99, E = 101, F, G, H, I, L = 108, P = 112, Q, U = 117, Z = 122,
+        RightArrow = 275, LeftArrow
     }
 }

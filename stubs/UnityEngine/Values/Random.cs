@@ -16,8 +16,6 @@ namespace UnityEngine
 
         static Random() => InitState((int)DateTime.Now.Ticks);
 
-        public static State state { get => current; set => current = value; }
-
         public static void InitState(int seed)
         {
             ulong z = (uint)seed;
