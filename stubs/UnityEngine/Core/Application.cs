@@ -34,15 +34,11 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string version => "1.0";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isConsolePlatform => false;
         public static bool isMobilePlatform => false;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);

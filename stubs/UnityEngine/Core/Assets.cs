@@ -10,32 +10,17 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
-    public class Texture : Object
-    {
-        internal int m_Width, m_Height;
-        public virtual int width { get => m_Width; set => m_Width = value; }
-        public virtual int height { get => m_Height; set => m_Height = value; }
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-    }
+    public class Texture2D : Texture { }
 
     public class Sprite : Object
     {
-        internal Texture2D m_Texture;
         internal Rect m_Rect;
-        internal Vector2 m_Pivot;
-        public Texture2D texture => m_Texture;
         public Rect rect => m_Rect;
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => 100f;
     }
 
     public class AudioClip : Object

@@ -59,7 +59,7 @@ namespace UnityEngine
                 {
                     if (mb.destroyed || !mb.enableDelivered || mb.startCalled) continue;
                     mb.startCalled = true;
-                    if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine, "Start");
+                    if (Call(mb, "Start") is IEnumerator routine) StartCoroutine(mb, routine);
                 }
                 foreach (var mb in snapshot) if (Running(mb)) Call(mb, "FixedUpdate");
                 foreach (var mb in snapshot) if (Running(mb)) Call(mb, "Update");
@@ -287,9 +287,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour owner, string method) =>
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
-
         static void RunInvokes()
         {
             foreach (var inv in invokes.ToArray())
@@ -306,7 +303,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (owner.destroyed || !owner.m_GameObject.activeInHierarchy)
@@ -314,7 +311,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -395,14 +392,6 @@ namespace UnityEngine
             return op;
         }
 
-        internal static AsyncOperation LoadScene(string name)
-        {
-            foreach (var kv in scenes)
-                if (kv.Value.name == name) return LoadScene(kv.Key);
-            Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");
-            return null;
-        }
-
         static void RunPendingLoads()
         {
             for (int guard = 0; pendingLoad != null && guard < 16; guard++)
@@ -423,7 +412,6 @@ namespace UnityEngine
                 DestroyNow(go, true);
             destroys.RemoveAll(d => d.obj.destroyed);
             activeScene = new Scene(index, scene.name);
-            Time.LevelLoaded();
             BeginHold();
             try
             {

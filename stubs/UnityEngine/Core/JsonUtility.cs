@@ -26,12 +26,6 @@ namespace UnityEngine
             return value;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            Serializer.ReadInto(objectToOverwrite, Parse(json), null);
-        }
-
         static JObject Parse(string json)
         {
             try { return JObject.Parse(json); }

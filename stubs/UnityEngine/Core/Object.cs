@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         static int nextId;
@@ -16,15 +14,12 @@ namespace UnityEngine
 
         public Object() { if (!(this is GameObject) && !(this is Component)) EngineHost.RegisterObject(this); }
 
-        public HideFlags hideFlags { get; set; }
-
         public string name
         {
             get => this is Component c && c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name;
             set { if (this is Component c && c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
         }
 
-        public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
         public override string ToString() => IsNull(this) ? "null" : $"{name} ({GetType().FullName})";
@@ -41,13 +36,9 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)ObjectCloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)ObjectCloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)ObjectCloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)ObjectCloner.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)ObjectCloner.Clone(original, parent, false, position, rotation);
 
         public static void Destroy(Object obj) => EngineHost.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => EngineHost.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj, true);
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -80,7 +80,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 
         public static Object[] LoadAll(string path, Type type)
         {
@@ -95,7 +94,6 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => EngineHost.FindLive(typeof(T), true).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfTypeAll(Type type) => EngineHost.FindLive(type, true).ToArray();
 
         // One file as the asked type, or null when it cannot be that type. anyFile: a placeholder type accepts any extension.
         static Object LoadFile(string file, Type type, bool anyFile)
@@ -146,13 +144,7 @@ namespace UnityEngine
                 if (typeof(ScriptableObject).IsAssignableFrom(type)) o = ScriptableObject.CreateRaw(type);
                 else o = (Object)Activator.CreateInstance(type, true);
                 o.name = name;
-                if (o is Texture tex) { tex.m_Width = w; tex.m_Height = h; }
-                if (o is Sprite sp)
-                {
-                    sp.m_Texture = new Texture2D(w, h) { name = name };
-                    sp.m_Rect = new Rect(0f, 0f, w, h);
-                    sp.m_Pivot = new Vector2(w / 2f, h / 2f);
-                }
+                if (o is Sprite sp) sp.m_Rect = new Rect(0f, 0f, w, h);
                 return o;
             });
         }

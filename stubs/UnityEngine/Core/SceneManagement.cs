@@ -9,9 +9,6 @@ namespace UnityEngine
         Action<AsyncOperation> onCompleted;
 
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {
@@ -39,16 +36,12 @@ namespace UnityEngine.SceneManagement
         internal Scene(int index, string name) { this.index = index; sceneName = name; }
         public int buildIndex => index;
         public string name => sceneName;
-        public bool isLoaded => index >= 0;
-        public bool IsValid() => index >= 0;
     }
 
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) => EngineHost.LoadScene(sceneBuildIndex);
-        public static void LoadScene(string sceneName) => EngineHost.LoadScene(sceneName);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => EngineHost.LoadScene(sceneBuildIndex);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => EngineHost.LoadScene(sceneName);
         public static Scene GetActiveScene() => EngineHost.activeScene;
     }
 }

@@ -32,10 +32,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 forward => rotation * new Vector3(0f, 0f, 1f);
-        public Vector3 right => rotation * new Vector3(1f, 0f, 0f);
-        public Vector3 up => rotation * new Vector3(0f, 1f, 0f);
-
         public Vector3 TransformPoint(Vector3 p)
         {
             var v = localPosition + m_LocalRotation * Mul(m_LocalScale, p);
@@ -74,9 +70,6 @@ namespace UnityEngine
             }
             EngineHost.RefreshHierarchy(m_GameObject);
         }
-
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
