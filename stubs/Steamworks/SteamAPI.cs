@@ -11,7 +11,6 @@ namespace Steamworks
     {
         public static bool RestartAppIfNecessary(AppId_t unOwnAppID) => false;
         public static bool Init() => false;
-        public static bool IsSteamRunning() => false;
         public static void RunCallbacks() { }
         public static void Shutdown() { }
     }

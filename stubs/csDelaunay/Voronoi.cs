@@ -88,13 +88,6 @@ namespace csDelaunay
             return coords;
         }
 
-        public List<List<Vector2f>> Regions()
-        {
-            var regions = new List<List<Vector2f>>(sites.Count);
-            foreach (var s in sites) regions.Add(s.Region(PlotBounds));
-            return regions;
-        }
-
         // Moves every site to the centroid of its cell inside the bounds and rebuilds, nbIterations times;
         // a site without a cell inside the bounds (a repeated point) is dropped.
         public void LloydRelaxation(int nbIterations)
