@@ -51,14 +51,16 @@ namespace NowhereProphet.Tests
             Assert.Equal(0.8f, speaker.volume);
         }
 
+        // Job: the pause menu's volume sliders, as the host's scenes hold them.
         [Fact]
-        public void VolumesFromTheOptionsReachTheMixerAndAreKept()
+        public void VolumesFromThePauseMenuReachTheMixerAndAreKept()
         {
-            EngineHost.RegisterScene(40, "Options", () => new GameObject("AudioControls", typeof(AudioControls)));
-            SceneManager.LoadScene(40);
+            Program.RegisterScenes();
+            SceneManager.LoadScene(1);
             EngineHost.RunFrames(1);
-            var controls = Object.FindObjectOfType<AudioControls>();
-            controls.Init();
+            PauseMenu pause = ScreenManager.Instance.pauseMenu;
+            pause.ShowPause(); // the pause key
+            var controls = (AudioControls)typeof(PauseMenu).GetField("audioControls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pause);
             Assert.Equal(20f * Mathf.Log10(0.7f), MixerValue(SoundManager.Get(), "volumeSound"), 3);
 
             controls.SetSoundVolume(5f);

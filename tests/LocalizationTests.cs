@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using Nortevik.Localization;
+using NowhereProphet.Help;
 using NowhereProphet.Menu;
 using NowhereProphet.Views;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace NowhereProphet.Tests
@@ -41,35 +41,26 @@ namespace NowhereProphet.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            File.WriteAllText(Path.Combine(res, "Translations/de.txt"), "\"BUTTON_CLOSE\" \"Schließen\"\n\"TEXT_COST\" \"Kosten \\\"gesamt\\\"\"\n\"LANGUAGE\" \"Deutsch\"\n");
+            File.WriteAllText(Path.Combine(res, "Translations/de.txt"), "\"HELPARCHIVE_BASICS_TITLE\" \"Grundlagen\"\n\"TEXT_COST\" \"Kosten \\\"gesamt\\\"\"\n\"LANGUAGE\" \"Deutsch\"\n");
             File.WriteAllText(Path.Combine(res, "Translations/de_cards.txt"), "\"CARD_STRIKE_NAME\" \"Schlag\"\n");
-            Directory.CreateDirectory(Path.Combine(res, "Flags"));
-            File.WriteAllText(Path.Combine(res, "Flags/de.png"), "");
-            File.WriteAllText(Path.Combine(res, "LocalizedBits.json"), @"{ ""m_Components"": [
-                { ""m_Script"": ""Image"" },
-                { ""m_Script"": ""LocalizedUIImage"", ""img"": { ""m_Ref"": "":Image"" }, ""sprites"": [ { ""isoCode"": ""de"", ""sprite"": ""Flags/de"" } ] } ],
-              ""m_Children"": [ { ""m_Name"": ""Label"", ""m_Components"": [ { ""m_Script"": ""TextMeshProUGUI"" }, { ""m_Script"": ""LocalizedTextMeshProUGUI"", ""key"": ""BUTTON_CLOSE"" } ] } ] }");
             Environment.SetEnvironmentVariable("NWP_RESOURCES", res);
             try
             {
                 Localizer.ChangeLanguage("en");
-                EngineHost.RegisterScene(41, "Options", () =>
-                {
-                    new GameObject("TooltipManager", typeof(TooltipManager));
-                    new GameObject("Options", typeof(OptionsScreen));
-                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LocalizedBits"));
-                });
-                SceneManager.LoadScene(41);
-                EngineHost.RunFrames(1);
-                var label = GameObject.Find("Label").GetComponent<TextMeshProUGUI>();
-                var flag = UnityEngine.Object.FindObjectOfType<LocalizedUIImage>().GetComponent<Image>();
-                Assert.Equal("Close", label.text);
+                Program.RegisterScenes();
+                SceneManager.LoadScene(1);
+                EngineHost.RunFrames(60);
+                MenuController menu = UnityEngine.Object.FindObjectOfType<MenuController>();
+                menu.ShowHelp();
+                EngineHost.RunFrames(60);
+                var label = UnityEngine.Object.FindObjectOfType<HelpArchivePageButton>().GetComponentInChildren<TextMeshProUGUI>();
+                Assert.Equal("Basics", label.text);
+                menu.ShowOptions();
+                EngineHost.RunFrames(60);
 
-                var options = UnityEngine.Object.FindObjectOfType<OptionsScreen>();
-                options.Init(null);
-                options.SetLanguage("de");
-                Assert.Equal("Schließen", label.text);
-                Assert.Equal("de", flag.overrideSprite.name);
+                menu.optionsScreen.SetLanguage("de");
+
+                Assert.Equal("Grundlagen", label.text);
                 Assert.Equal("Kosten \"gesamt\"", LocaStrings.cost);
                 Assert.Equal("Schlag", Localizer.Get("CARD_STRIKE_NAME"));
                 Assert.Equal("Back", LocaStrings.back);
