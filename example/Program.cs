@@ -132,8 +132,8 @@ public static class Program
             new GameObject("GameStats").AddComponent<GameStatsView>();
         });
         EngineHost.RegisterScene(5, "ErrorScreen", () => { Ui(); new GameObject("ErrorScreen", typeof(ErrorScreenController)); });
-        EngineHost.RegisterScene(7, "Credits", Ui);
         EngineHost.RegisterScene(6, "FirstPlayWarning", () => { Ui(); new GameObject("Warning", typeof(WarningScreenController)); });
+        EngineHost.RegisterScene(7, "Credits", Ui);
         EngineHost.RegisterScene(8, "IntroText", () => { Ui(); new GameObject("IntroText", typeof(IntroController)); });
     }
 
