@@ -15,18 +15,13 @@ namespace NowhereProphet.Tests
 {
     public class ConflictTests : EngineTestBase, System.IDisposable
     {
-        // Leaving the scene disables its views (they unhook the static drag events) and stops the AI, as Unity's unload does.
+        // The search thread draws from the shared Random: it ends (the reset destroys the AI, which stops it) before the next test deals.
         void System.IDisposable.Dispose()
         {
-            foreach (var v in Object.FindObjectsOfType<NowhereProphet.Conflict.Views.ConflictView>()) v.gameObject.SetActive(false);
-            foreach (var ai in Object.FindObjectsOfType<NowhereProphet.Conflict.AI.EnemyAI>())
-            {
-                var search = (System.Threading.Thread)typeof(NowhereProphet.Conflict.AI.EnemyAI).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ai);
-                ai.Shutdown();
-                search?.Join(5000); // the search thread draws from the shared Random: let it end before the next test deals
-            }
+            var searches = Object.FindObjectsOfType<NowhereProphet.Conflict.AI.EnemyAI>().Select(ai => (System.Threading.Thread)typeof(NowhereProphet.Conflict.AI.EnemyAI).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ai)).ToList();
             Application.logMessageReceived -= Log;
             Dispose();
+            foreach (var search in searches) search?.Join(5000);
         }
 
         readonly ITestOutputHelper output;

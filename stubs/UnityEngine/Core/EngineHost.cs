@@ -82,6 +82,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The engine stops as on quit: each live object is disabled and destroyed first.
+            foreach (var go in gameObjects.Where(g => !g.destroyed && g.m_Transform.m_Parent == null).ToList()) DestroyNow(go, true);
             foreach (var go in gameObjects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             foreach (var w in otherObjects) if (w.TryGetTarget(out var o)) o.destroyed = true;
             gameObjects.Clear(); behaviours.Clear(); otherObjects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
