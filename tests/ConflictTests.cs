@@ -30,7 +30,7 @@ namespace NowhereProphet.Tests
 
         ConflictController cc;
 
-        ConflictData StartConflict(int? dealSeed = null, int conflictsBefore = 0)
+        ConflictData StartConflict(int dealSeed = 3, int conflictsBefore = 0)
         {
             PlayerPrefs.SetInt(Config.playerPrefsHelpDisabled, 1); // no help popups (they pause the game)
             Program.RegisterScenes();
@@ -39,8 +39,7 @@ namespace NowhereProphet.Tests
             EngineHost.RunFrames(30);
             if (conflictsBefore > 0)
                 Nortevik.Stats.GameStats.Increment(Nortevik.Stats.GameStatsScope.Total, "ConflictsStarted", conflictsBefore);
-            if (dealSeed.HasValue)
-                UnityEngine.Random.InitState(dealSeed.Value); // after the map, whose making draws a varying number of values
+            UnityEngine.Random.InitState(dealSeed); // the deal, after the map, whose making draws a varying number of values
             var ev = Resources.Load<GameEvent>("Databases/GameEvent/SCRIPTED_FIRSTCOMBAT");
             var node = ev.conflictNodes[0];
             var data = node.BuildConflictData(new RouteTriggerData());
@@ -95,7 +94,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void PlayingCardsPaysMomentumAndResolvesTheirEffects()
         {
-            var d = StartConflict(3);
+            var d = StartConflict();
             var me = d.GetLeader(0);
             int momentum = me.Momentum, enemyHealth = d.GetLeader(1).Health;
             var follower = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCard().momentumCost < momentum);
@@ -105,10 +104,7 @@ namespace NowhereProphet.Tests
             Assert.Equal(follower.GetCard().name, d.GetFollowerInSlot(slot)?.card.name);
             Assert.Equal(momentum - follower.GetCard().momentumCost, me.Momentum);
 
-            // the deal is random: a leader hand of the shipped deck holds a Strike most of the time
-            var attack = d.GetHandCards(DeckType.Leader, 0).FirstOrDefault(c => c.GetCard() is NowhereProphet.AssetPrototypes.CardAttack && c.GetCard().momentumCost <= me.Momentum);
-            if (attack == null)
-                return;
+            var attack = d.GetHandCards(DeckType.Leader, 0).First(c => c.GetCard() is NowhereProphet.AssetPrototypes.CardAttack && c.GetCard().momentumCost <= me.Momentum);
             momentum = me.Momentum;
             cc.DoPlayCard(me, attack, d.GetLeader(1));
             RunUntilIdle();
@@ -121,7 +117,7 @@ namespace NowhereProphet.Tests
         public void AnIllegalTargetIsRefusedWithItsMessage()
         {
             var d = StartConflict();
-            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() <= d.GetLeader(0).Momentum); // the deal is random: any follower card it can pay for
+            var card = d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() <= d.GetLeader(0).Momentum);
             var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
             card.baseView.OnBeginDrag(pointer);
             d.GetFreeSlots(1)[0].view.OnDrop(pointer);
@@ -238,7 +234,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void RallysBuffDepletesAtTurnEnds()
         {
-            var d = StartConflict(3);
+            var d = StartConflict();
             var me = d.GetLeader(0);
             var leaderDeck = d.GetDeck(DeckType.Leader, 0);
             var rally = new BoardCard(Resources.Load<NowhereProphet.AssetPrototypes.Card>("Cards/LeaderCard/Rally"), 0, DeckType.Leader);
@@ -282,7 +278,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void AFollowerMovesThenAttacksThroughArmorAndKills()
         {
-            var d = StartConflict(3);
+            var d = StartConflict();
             var me = d.GetLeader(0);
             var enemy = d.GetLeader(1);
             cc.DoPlayCard(me, d.GetHandCards(DeckType.Convoy, 0).First(c => c.IsFollowerCard() && c.GetCost() <= me.Momentum), d.GetFreeSlots(0)[0]);
