@@ -6,7 +6,6 @@ using NowhereProphet.Views;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,11 +16,7 @@ namespace NowhereProphet.Tests
     {
         static RestView StartGame()
         {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1);
-            DataTransfer.Set("loadGame", false);
-            SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
+            LoadGameScene();
             return Object.FindObjectOfType<RestView>();
         }
 

@@ -45,6 +45,16 @@ namespace NowhereProphet.Tests
                 ((System.Collections.IDictionary)values.GetValue(null)).Clear();
         }
 
+        // The game scene as the menu starts it (a new game, or Continue when loadGame), with help turned off in the options: no tutorial popup pauses the game.
+        protected static void LoadGameScene(bool loadGame = false)
+        {
+            Program.RegisterScenes();
+            PlayerPrefs.SetInt("helpDisabled", 1);
+            DataTransfer.Set("loadGame", loadGame);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(2);
+            EngineHost.RunFrames(120);
+        }
+
         public void Dispose()
         {
             Application.logMessageReceived -= CollectException;

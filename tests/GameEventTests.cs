@@ -28,11 +28,7 @@ namespace NowhereProphet.Tests
         // A new game in the game scene, as the host loads it.
         void NewGame()
         {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1); // no tutorial popup pauses the game
-            DataTransfer.Set("loadGame", false);
-            SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
+            LoadGameScene();
             stateMachine = Object.FindObjectOfType<GameStateMachine>();
             events = Object.FindObjectOfType<GameEventController>();
             convoy = ConvoyHolder.Instance;

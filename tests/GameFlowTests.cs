@@ -24,11 +24,7 @@ namespace NowhereProphet.Tests
     {
         static GameStateMachine StartGame(bool load)
         {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1); // help turned off in the options: no tutorial popup pauses the game
-            DataTransfer.Set("loadGame", load);
-            SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
+            LoadGameScene(load);
             return Object.FindObjectOfType<GameStateMachine>();
         }
 

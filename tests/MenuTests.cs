@@ -27,15 +27,6 @@ namespace NowhereProphet.Tests
             return Object.FindObjectOfType<MenuController>();
         }
 
-        static void StartGame()
-        {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1);
-            DataTransfer.Set("loadGame", false);
-            SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
-        }
-
         // A button the scene gives its own object (example/Program.cs), pressed.
         static void Press(string button)
         {
@@ -118,7 +109,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void TheMenuContinuesAStartedGame()
         {
-            StartGame();
+            LoadGameScene();
             string prophet = ConvoyHolder.Instance.prophet.name;
             MenuController menu = OpenMenu();
             Assert.True(Get<Button>(menu.mainMenuScreen, "resumeGameButton").gameObject.activeSelf);
@@ -133,7 +124,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void ANewGameOverASaveAsksFirstAndStartsOnlyOnConfirm()
         {
-            StartGame();
+            LoadGameScene();
             NotTheFirstGame();
             int started = GameStats.GetInt(GameStatsScope.Total, "GamesStarted");
             MenuController menu = OpenMenu();
@@ -211,7 +202,7 @@ namespace NowhereProphet.Tests
             menu.ShowOptions();
             EngineHost.RunFrames(60);
             menu.optionsScreen.SetTooltipDelay(4); // instant
-            StartGame();
+            LoadGameScene();
             Assert.Equal(0f, TooltipManager.Instance.DelayTime);
 
             EngineHost.Reset(); // the program ends; its next start reads the kept settings again
@@ -253,7 +244,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void ThePauseMenuResumesRestartsAndReturnsToTheMenuWithTheGameSaved()
         {
-            StartGame();
+            LoadGameScene();
             string prophet = ConvoyHolder.Instance.prophet.name;
             PauseMenu pause = ScreenManager.Instance.pauseMenu;
 
@@ -281,7 +272,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void TheEndSceneShowsTheScoreAndTheStatsAndReturnsToTheMenu()
         {
-            StartGame();
+            LoadGameScene();
             GameStats.Increment(GameStatsScope.Game, "ConflictsWon", 2);
             var score = new GameScore(ConvoyHolder.Instance, false);
             DataTransfer.Set("gameScoreDetails", score);

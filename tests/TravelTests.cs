@@ -26,11 +26,7 @@ namespace NowhereProphet.Tests
         // The game scene as the host starts it: GameController makes a new game and enters the travel state.
         void NewGame()
         {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1);
-            DataTransfer.Set("loadGame", false);
-            UnityEngine.SceneManagement.SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
+            LoadGameScene();
             convoy = ConvoyHolder.Instance;
             travel = Object.FindObjectOfType<TravelController>();
             travel.onSentStateCommand += (c, p) => { commands.Add(c); commandParams.Add(p); };

@@ -3,7 +3,6 @@ using NowhereProphet.Travel;
 using NowhereProphet.Travel.Views;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace NowhereProphet.Tests
@@ -14,11 +13,7 @@ namespace NowhereProphet.Tests
         [Fact]
         public void ANodeClickedTwiceOnTheMapTravelsTheRoadToIt()
         {
-            Program.RegisterScenes();
-            PlayerPrefs.SetInt("helpDisabled", 1);
-            DataTransfer.Set("loadGame", false);
-            SceneManager.LoadScene(2);
-            EngineHost.RunFrames(120);
+            LoadGameScene();
             TravelData data = Object.FindObjectOfType<TravelController>().GetData();
             Object.FindObjectOfType<RestView>().LeaveRest(); // the camp's road button
             EngineHost.RunFrames(30);
