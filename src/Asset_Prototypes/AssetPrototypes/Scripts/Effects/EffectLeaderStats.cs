@@ -17,7 +17,7 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 			base.DoEffect( data, owner, target, source, commands );
 
 			Leader leader = target as Leader;
-			if ( leader == null ) {
+			if ( leader == null && target != null ) {
 				leader = data.GetLeader( target.ownerSide );
 			}
 			if ( leader == null ) {
