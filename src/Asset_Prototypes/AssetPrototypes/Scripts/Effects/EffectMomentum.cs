@@ -27,7 +27,7 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 			}
 
 			if (!changeCap && refillMomentum ) {
-				numMomentum = leader.MomentumCap;
+				energyDifference = leader.MomentumCap;
 			}
 
 			base.DoEffect( data, owner, target, source, commands );
