@@ -32,6 +32,13 @@ namespace NowhereProphet.FX
 
         public void StartAnim()
         {
+            if (startOnEnable && !gameObject.activeSelf)
+            {
+                // OnEnable starts the animation once the object becomes active
+                gameObject.SetActive(true);
+                return;
+            }
+
             if (communicator != null)
             {
                 if (timeToResolve >= 0)
