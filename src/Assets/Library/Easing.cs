@@ -439,9 +439,9 @@ public class Easing : MonoBehaviour
         float s = 0.3f;
 		float a = 2;
 		float p = 10;
-        float t = currentTime - 1.0f;
+        float t = currentTime / duration - 1.0f;
         currentTime = t;
-        float f = Mathf.Pow(a, p * t) * Mathf.Sin(1.0f - (currentTime - s/4.0f) * (2.0f * Mathf.PI) / s);
+        float f = -Mathf.Pow(a, p * t) * Mathf.Sin((currentTime - s/4.0f) * (2.0f * Mathf.PI) / s);
         Debug.Log ("returning: " + f);
 		return(f * changeInValue + startValue);
     }
@@ -449,6 +449,7 @@ public class Easing : MonoBehaviour
 		public float OutElastic(float currentTime, float startValue, float changeInValue, float duration)
 		{
 			float s = 0.3f;
+			currentTime /= duration;
 			return (Mathf.Pow (2, -10 * currentTime) * Mathf.Sin ((currentTime - s / 4) * (2 * Mathf.PI) / s) + 1) * changeInValue + startValue;
 		}
 
