@@ -142,7 +142,7 @@ namespace NowhereProphet.Conflict.Commands
                         return prioA.CompareTo(prioB);
                     }
 
-                    return -1;
+                    return 0;
                 }
             );
         }
