@@ -545,7 +545,7 @@ namespace NowhereProphet.Conflict
                         }
                         break;
                     case RewardCard.Type.Equipment:
-                        float p = UnityEngine.Random.value + 0.1f; // bonus to help with very low percentages
+                        float p = UnityEngine.Random.value - 0.1f; // bonus to help with very low percentages
                         if (p > rewardPerc)
                         {
                             data.ConflictRewards.RemoveAt(i);
@@ -893,6 +893,11 @@ namespace NowhereProphet.Conflict
                 {
                     InitConflictData(data);
                 }
+            }
+
+            if (!success || data.CurrentState == ConflictState.None)
+            {
+                data = null;
             }
 
             return success;
