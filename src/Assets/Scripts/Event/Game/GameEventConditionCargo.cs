@@ -29,7 +29,7 @@ namespace NowhereProphet.GameEvents
 			}
 			for (int i = 0; i < convoy.cargo.Count; i++)
 			{
-				if (hasEquipment)
+				if (useEquipment)
 				{
 					Equipment cargoEv = convoy.cargo[i] as Equipment;
 					if (cargoEv != null && cargoEv.linkedTemplate.Asset == hasEquipment)
@@ -37,7 +37,7 @@ namespace NowhereProphet.GameEvents
 						return true;
 					}
 				}
-				if (hasValuable)
+				if (useValuable)
 				{
 					Valuable cargoVa = convoy.cargo[i] as Valuable;
 					if (cargoVa != null && cargoVa.linkedTemplate.Asset == hasValuable)
@@ -46,7 +46,7 @@ namespace NowhereProphet.GameEvents
 					}
 				}
 			}
-			if (hasEquipment)
+			if (useEquipment)
 			{
 				for (int i = 0; i < convoy.prophet.equipment.Length; i++)
 				{
