@@ -135,7 +135,10 @@ namespace NowhereProphet.Views
                 return;
 
             if (hideCoroutine != null)
+            {
                 StopCoroutine(hideCoroutine);
+                hideCoroutine = null;
+            }
 
             if (!image.gameObject.activeInHierarchy || !image.enabled)
             {
