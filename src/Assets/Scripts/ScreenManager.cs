@@ -159,6 +159,9 @@ public class ScreenManager : MonoBehaviour {
 			screenController.OnShown(screenParams);
 			SelectFirstItem(screenController);
 		}
+		else {
+			UnlockInterface();
+		}
 	}
 
 	private void ClearOverlayStack(ScreenParams screenParams) {
