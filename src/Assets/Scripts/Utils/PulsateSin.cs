@@ -9,16 +9,21 @@ public class PulsateSin : MonoBehaviour {
 	public float pulseMagnitude = 0.1f;
 	// the original scale of the pulsating object
 	Vector3 startScale;
+	bool pulsing;
 	public float pulseOffset;
 	public bool activateOnEnable;
 
 	public void Activate() {
-		startScale = transform.localScale;
+		if (!pulsing) {
+			startScale = transform.localScale;
+			pulsing = true;
+		}
 		StartCoroutine(Pulsate());
 	}
 
 	public void Deactivate() {
 		StopAllCoroutines();
+		pulsing = false;
 		transform.localScale = startScale;
 	}
 
