@@ -72,7 +72,7 @@ namespace NowhereProphet.Cards
 
         public void SetCard(Card card, Follower follower = null)
         {
-            if (data == card)
+            if (data == card && follower == null)
             {
                 return;
             }
