@@ -30,6 +30,8 @@ namespace NowhereProphet.Convoy.Views
 
         private const float animDuration = 0.4f;
 
+        private Operator subscribedProphet;
+
         private Operator prophet
         {
             get
@@ -42,11 +44,31 @@ namespace NowhereProphet.Convoy.Views
         {
             SetName(prophet.name);
             portrait.sprite = prophet.GetPortrait(NowhereProphet.AssetPrototypes.PortraitData.Action.IDLE);
+            Unsubscribe();
+            subscribedProphet = prophet;
             prophet.Damage.onValueChanged += UpdateHealth;
             prophet.Experience.onValueChanged += UpdateExperience;
             prophet.Level.onValueChanged += UpdateLevel;
             prophet.onNameChanged += SetName;
             UpdateLevel(prophet.Level.Value, 0);
+        }
+
+        private void Unsubscribe()
+        {
+            if (subscribedProphet == null)
+            {
+                return;
+            }
+            subscribedProphet.Damage.onValueChanged -= UpdateHealth;
+            subscribedProphet.Experience.onValueChanged -= UpdateExperience;
+            subscribedProphet.Level.onValueChanged -= UpdateLevel;
+            subscribedProphet.onNameChanged -= SetName;
+            subscribedProphet = null;
+        }
+
+        void OnDestroy()
+        {
+            Unsubscribe();
         }
 
         private void SetName(string name)
