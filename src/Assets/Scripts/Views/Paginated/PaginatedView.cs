@@ -488,7 +488,7 @@ namespace NowhereProphet.Convoy.Views
 
 				viewDoAnim[i] = true;
 				v_used[freeViewIndex] = true;
-				viewTargetPos[freeViewIndex] = GetPositionForViewIndex(newIndex);
+				viewTargetPos[freeViewIndex] = GetPositionForViewIndex(i);
 				viewMoveDoAnim[freeViewIndex] = true;
 				newIndex++;
 			}
@@ -510,7 +510,7 @@ namespace NowhereProphet.Convoy.Views
 
 				viewDoAnim[i] = true;
 				v_used[freeViewIndex] = true;
-				elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(newIndex);
+				elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(i);
 				newIndex++;
 				elementViews[freeViewIndex].gameObject.SetActive(true);
 			}
@@ -546,7 +546,7 @@ namespace NowhereProphet.Convoy.Views
 				if (startIndex + j < filteredElements.Count)
 				{
 					viewDoAnim[j] = true;
-					elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(newIndex);
+					elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(j);
 					newIndex++;
 					SetElementView(elementViews[freeViewIndex], filteredElements[startIndex + j]);
 					elementViews[freeViewIndex].gameObject.SetActive(true);
