@@ -314,7 +314,7 @@ namespace NowhereProphet
                 case ConvoyStat.Hope:
                     return Mathf.Min(-5, -GetEventHopeRewardAmount(genericLoss.quantity, level));
                 case ConvoyStat.Followers:
-                    return Mathf.Min(-1, -GetEventFollowerAmount(genericLoss.quantity, level));
+                    return Mathf.Min(-1, GetEventFollowerAmount(genericLoss.quantity, level));
                 case ConvoyStat.OperatorHealth:
                     return Mathf.Min(-2, -GetEventOperatorHealthAmount(genericLoss.quantity, level));
                 case ConvoyStat.FollowerWounds:
@@ -325,7 +325,7 @@ namespace NowhereProphet
                     return -GetEventMindsetAmount(genericLoss.quantity);
 
                 case ConvoyStat.Days:
-                    return Mathf.Max(1,GetEventDayLossAmount(genericLoss.quantity, level));
+                    return Mathf.Max(1,-GetEventDayLossAmount(genericLoss.quantity, level));
 
                 default:
                     return 0;
