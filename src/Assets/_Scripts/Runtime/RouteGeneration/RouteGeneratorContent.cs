@@ -557,7 +557,8 @@ namespace NowhereProphet.Travel.RouteGeneration
                 numNodeTypes.Add(nodeType, new int[config.contentQuadrants+1]);
 
             numNodeTypes[nodeType][0]++;
-            numNodeTypes[nodeType][1 + quadrant]++;
+            if (quadrant >= 0)
+                numNodeTypes[nodeType][1 + quadrant]++;
 
          
             if (nodeType == RouteNodeType.Fortification)
