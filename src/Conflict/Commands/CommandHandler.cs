@@ -23,6 +23,8 @@ namespace NowhereProphet.Conflict.Commands {
     public void ResetHandler() {
       triggerCaller.ClearAllClients();
       StopAllCoroutines();
+      currentCommand = null;
+      handlerIsBusy = false;
     }
 
     public void RegisterInitialResponders(ConflictData data) {
