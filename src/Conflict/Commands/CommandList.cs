@@ -30,6 +30,8 @@ namespace NowhereProphet.Conflict.Commands {
 
     public void ClearList() {
       commands.Clear();
+      interruptPoint = null;
+      newActionPoint = null;
       hasFinalCommand = false;
     }
 
@@ -77,7 +79,7 @@ namespace NowhereProphet.Conflict.Commands {
 
       if (newActionPoint != null) {
         newActionPoint = commands.AddAfter(newActionPoint, commandToAdd);
-      } else if (hasFinalCommand && commands.Count > 1) {
+      } else if (hasFinalCommand && commands.Count > 0) {
         newActionPoint = commands.AddBefore(commands.Last, commandToAdd);
       } else {
         newActionPoint = commands.AddLast(commandToAdd);
