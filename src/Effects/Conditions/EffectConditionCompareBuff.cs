@@ -107,7 +107,7 @@ namespace NowhereProphet.AssetPrototypes.Effects
 			switch (targetType)
 			{
 				case TargetBuffs.ownerBuffs:
-					return GetBuffsFromToken(source);
+					return GetBuffsFromToken(owner);
 				case TargetBuffs.effectSourceBuffs:
 					return GetBuffsFromToken(source);
                 case TargetBuffs.effectTargetBuffs:
