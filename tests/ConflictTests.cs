@@ -228,6 +228,12 @@ namespace NowhereProphet.Tests
             Assert.Equal(momentum, me.Momentum);
             Assert.False(me.isRefreshed);
             Assert.False(me.CanUse(scrap));
+
+            // a hand card sent to the graveyard lands on the discard pile
+            var sent = deck.handCards[0];
+            Run(new NowhereProphet.Conflict.Commands.ActionReshuffleCard(me, sent, CardDeck.DeckTarget.Graveyard));
+            Assert.DoesNotContain(sent, deck.handCards);
+            Assert.Contains(sent, deck.discardPile);
         }
 
         // Job: Rally gives a follower Emboldened (+1 attack) for 2 turns; each end of its side's turn depletes it, the last removes it.

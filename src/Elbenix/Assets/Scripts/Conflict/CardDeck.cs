@@ -145,7 +145,7 @@ namespace NowhereProphet.Conflict
                     AddCardAtRandom(card);
                     break;
                 case CardDeck.DeckTarget.Graveyard:
-                    DiscardCard(card);
+                    AddCardToDiscard(card);
                     break;
             }
         }
