@@ -580,9 +580,6 @@ namespace NowhereProphet.GameEvents {
             }
 
             if (newWounds == currentWounds) {
-                if (followerWounds.ContainsKey(uid)) {
-                    followerWounds.Remove(uid);
-                }
                 // Couldn't add another wound
                 return false;
             }
