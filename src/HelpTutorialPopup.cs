@@ -262,7 +262,7 @@ namespace NowhereProphet.Help
 		{
 			currentPoint++;
 
-			if (currentPoint < topic.points.Length)
+			if (topic != null && currentPoint < topic.points.Length)
 			{
 				SoundManager.PlaySfx("UIClickPositive");
 				DoPageTransition();
