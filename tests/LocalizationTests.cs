@@ -26,7 +26,7 @@ namespace NowhereProphet.Tests
 
             // a language without files reads the English ones
             Localizer.ChangeLanguage("fr");
-            Assert.Equal("en", Localizer.currentIsoCode);
+            Assert.Equal("fr", Localizer.currentIsoCode);
             Assert.Equal("Back", LocaStrings.back);
         }
 
@@ -43,6 +43,7 @@ namespace NowhereProphet.Tests
             }
             File.WriteAllText(Path.Combine(res, "Translations/de.txt"), "\"HELPARCHIVE_BASICS_TITLE\" \"Grundlagen\"\n\"TEXT_COST\" \"Kosten \\\"gesamt\\\"\"\n\"LANGUAGE\" \"Deutsch\"\n");
             File.WriteAllText(Path.Combine(res, "Translations/de_cards.txt"), "\"CARD_STRIKE_NAME\" \"Schlag\"\n");
+            File.WriteAllText(Path.Combine(res, "Translations/fr_cards.txt"), "\"CARD_STRIKE_NAME\" \"Frappe\"\n");
             Environment.SetEnvironmentVariable("NWP_RESOURCES", res);
             try
             {
@@ -65,6 +66,11 @@ namespace NowhereProphet.Tests
                 Assert.Equal("Schlag", Localizer.Get("CARD_STRIKE_NAME"));
                 Assert.Equal("Back", LocaStrings.back);
                 Assert.Equal("de", PlayerPrefs.GetString("languageISOCode"));
+
+                // a language with only some of its files reads English where a file is missing
+                menu.optionsScreen.SetLanguage("fr");
+                Assert.Equal("Frappe", Localizer.Get("CARD_STRIKE_NAME"));
+                Assert.Equal("Back", LocaStrings.back);
             }
             finally
             {

@@ -151,6 +151,7 @@ namespace Nortevik.Localization {
 			for (var i = 0; i < fileNames.Length; ++i) {
 				LoadFile(fileNames[i], isoCode);
 			}
+			currentIsoCode = isoCode;
 			//set correct font for given language
 			LocalizedFrontManager.SetFallbackFonts(isoCode);
 		}
@@ -173,7 +174,9 @@ namespace Nortevik.Localization {
 			// load default language file (english) for fallback
 			var defaultIsoCode = LanguageToIsoMapping.GetDefaultIsoCode();
 			if (isoCode == defaultIsoCode) {
-				defaultLanguageMap = languageMap;
+				foreach (var it in pairs) {
+					defaultLanguageMap.Add(it.Key, it.Value);
+				}
 				return;
 			}
 
