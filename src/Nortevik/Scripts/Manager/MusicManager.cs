@@ -155,8 +155,9 @@ public class MusicManager : AudioManager {
 		}
 
 		StopAllCoroutines();
+		StopRemovedLayerSpeakers();
 
-		if (audioSourceMusic.isPlaying) {
+		if (audioSourceMusic.isPlaying && currentlyPlaying != string.Empty) {
 			nextTrack = trackName;
 			FadeOutTrack(currentlyPlaying);
 		} else {
@@ -172,6 +173,30 @@ public class MusicManager : AudioManager {
 		StopAllCoroutines();
 		FadeOutTrack(currentlyPlaying);
 		FadeOutAllLayers(fadeOutTime);
+		nextTrack = string.Empty;
+		currentlyPlaying = string.Empty;
+		lastTrack = string.Empty;
+	}
+
+	private void StopRemovedLayerSpeakers() {
+		for (int i = 0; i < layerSpeakers.Count; i++) {
+			if (!layerSpeakers[i].isPlaying) {
+				continue;
+			}
+			MusicCombo kept = null;
+			for (int j = 0; j < currentPlayingLayers.Count; j++) {
+				MusicCombo layer = GetMusic(currentPlayingLayers[j]);
+				if (layer != null && layer.clip == layerSpeakers[i].clip) {
+					kept = layer;
+				}
+			}
+			if (kept != null) {
+				layerSpeakers[i].volume = kept.volume;
+			} else {
+				layerSpeakers[i].volume = 0.0f;
+				layerSpeakers[i].Stop();
+			}
+		}
 	}
 
 	//FADING
