@@ -28,6 +28,7 @@ public class SoundConfig : ScriptableObject {
 
 	public virtual AudioClip GetRandomClip() {
 		if (randomizedClips.Length == 1) {
+			lastPlayedClip = 0;
 			return randomizedClips[0];
 		}
 		int index;
