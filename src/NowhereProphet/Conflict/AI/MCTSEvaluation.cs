@@ -142,7 +142,7 @@ namespace NowhereProphet.Conflict.AI
                     {
                         overFactor = 1;
                     }
-                    tempValue += tempValue * overFactor * EvaluationFactors.followerDiffConvoyFactor;
+                    tempValue -= tempValue * overFactor * EvaluationFactors.followerDiffConvoyFactor;
                 }
             }
             return tempValue * factor;
