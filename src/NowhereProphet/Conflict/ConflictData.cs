@@ -141,8 +141,8 @@ namespace NowhereProphet.Conflict
 		}
 		public int		GetWinningSide()
 		{
-			if (conflictData.leaders[1].Health == 0) return 1;
-			if (conflictData.leaders[0].Health == 0) return 0;
+			if (conflictData.leaders[1].Health == 0) return 0;
+			if (conflictData.leaders[0].Health == 0) return 1;
 			return -1;
 		}
 		public void		AddStatChange(ConvoyStatChange statChange)
