@@ -41,7 +41,7 @@ namespace NowhereProphet.Progress{
         }
 
         void HandleStatIncrement(GameStatsScope scope, string name, int change){
-            if(name == statName && change > 0 && scope > statScope){
+            if(name == statName && change > 0 && scope >= statScope){
                 bool isUnlocked = DoCheck();
                 if(isUnlocked) {
                     Unlock();
