@@ -50,6 +50,13 @@ namespace NowhereProphet.FX
 
         public void StartAnim()
         {
+            if (startOnEnable && !gameObject.activeSelf)
+            {
+                // OnEnable starts the animation once the object becomes active
+                gameObject.SetActive(true);
+                return;
+            }
+
             if (communicator != null)
             {
                 if (timeToResolve >= 0)
@@ -60,7 +67,7 @@ namespace NowhereProphet.FX
                 {
                     Invoke("CallDone", timeToDone);
                 }
-                if (timeToDone >= 0)
+                if (totalDuration >= 0)
                 {
                     Invoke("CallReturnToPool", totalDuration);
                 }
