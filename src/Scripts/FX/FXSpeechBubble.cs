@@ -49,7 +49,7 @@ namespace NowhereProphet.FX
             }
             abort = false;
             string txt = Nortevik.Localization.Localizer.Get(key, true);
-            duration = Mathf.Max(1, GetDuration(txt.Length) * speed);
+            duration = Mathf.Max(1, GetDuration(txt.Length) * (speed < 0 ? 1 : speed));
             target.pivot = new Vector2(mirrorX ? 1 : 0, 0);
             background.localScale = new Vector3(mirrorX ? -1 : 1, 1, 1);
             speech.text = txt;
