@@ -136,6 +136,9 @@ namespace NowhereProphet.Conflict.AI {
 			if (commandHandler != null) {
 				commandHandler.Abort();
 			}
+			if (thread != null) {
+				thread.Join();
+			}
 		}
 
 		public void Shutdown() {
