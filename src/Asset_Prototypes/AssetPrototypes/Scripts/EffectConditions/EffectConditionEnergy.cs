@@ -28,12 +28,12 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 				case EffectConditionLeader.TargetSelection.ActiveLeader:
 					return data.GetActiveLeader();
 				case EffectConditionLeader.TargetSelection.LastActorOwner:
-					if ( data.LastChangeSet.lastActor != null ) {
+					if ( data.LastChangeSet != null && data.LastChangeSet.lastActor != null ) {
 						return data.GetLeader( data.LastChangeSet.lastActor.ownerSide );
 					}
 					break;
 				case EffectConditionLeader.TargetSelection.LastTargetOwner:
-					if ( data.LastChangeSet.lastTarget != null ) {
+					if ( data.LastChangeSet != null && data.LastChangeSet.lastTarget != null ) {
 						return data.GetLeader( data.LastChangeSet.lastTarget.ownerSide );
 					}
 					break;
@@ -43,11 +43,11 @@ namespace NowhereProphet.AssetPrototypes.Effects {
 					}
 					break;
 				case EffectConditionLeader.TargetSelection.LastActor:
-					return data.LastChangeSet.lastActor as Leader;
+					return data.LastChangeSet == null ? null : data.LastChangeSet.lastActor as Leader;
 				case EffectConditionLeader.TargetSelection.LastTarget:
-					return data.LastChangeSet.lastTarget as Leader;
+					return data.LastChangeSet == null ? null : data.LastChangeSet.lastTarget as Leader;
 				case EffectConditionLeader.TargetSelection.LastOwner:
-					return data.LastChangeSet.lastOwner;
+					return data.LastChangeSet == null ? null : data.LastChangeSet.lastOwner;
 			}
 
 			return null;

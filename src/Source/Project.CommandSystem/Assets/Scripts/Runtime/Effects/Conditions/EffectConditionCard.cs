@@ -110,11 +110,11 @@ namespace NowhereProphet.AssetPrototypes.Effects
                 case TargetCards.Target:
                     return GetList(target as BoardCard);
                 case TargetCards.LastChangedCard:
-                    return GetList(data.LastChangeSet.lastCard);
+                    return data.LastChangeSet == null ? null : GetList(data.LastChangeSet.lastCard);
                 case TargetCards.LastChangedActor:
-                    return GetList(data.LastChangeSet.lastActor as BoardCard);
+                    return data.LastChangeSet == null ? null : GetList(data.LastChangeSet.lastActor as BoardCard);
                 case TargetCards.LastChangedTarget:
-                    return GetList(data.LastChangeSet.lastTarget as BoardCard);
+                    return data.LastChangeSet == null ? null : GetList(data.LastChangeSet.lastTarget as BoardCard);
                 case TargetCards.AllCardsOfSource:
                     return data.GetHandCards(deckType, source.ownerSide);
                 case TargetCards.AllCardsOfTarget:

@@ -123,11 +123,11 @@ namespace NowhereProphet.AssetPrototypes.Effects
                 case TargetSelection.ActiveLeader:
                     return data.GetActiveLeader();
                 case TargetSelection.LastActorOwner:
-                    if (data.LastChangeSet.lastActor != null)
+                    if (data.LastChangeSet != null && data.LastChangeSet.lastActor != null)
                         return data.GetLeader(data.LastChangeSet.lastActor.ownerSide);
                     break;
                 case TargetSelection.LastTargetOwner:
-                    if (data.LastChangeSet.lastTarget != null)
+                    if (data.LastChangeSet != null && data.LastChangeSet.lastTarget != null)
                         return data.GetLeader(data.LastChangeSet.lastTarget.ownerSide);
                     break;
                 case TargetSelection.TargetOwner:
@@ -135,11 +135,11 @@ namespace NowhereProphet.AssetPrototypes.Effects
                         return data.GetLeader(target.ownerSide);
                     break;
                 case TargetSelection.LastActor:
-                    return data.LastChangeSet.lastActor as Leader;
+                    return data.LastChangeSet == null ? null : data.LastChangeSet.lastActor as Leader;
                 case TargetSelection.LastTarget:
-                    return data.LastChangeSet.lastTarget as Leader;
+                    return data.LastChangeSet == null ? null : data.LastChangeSet.lastTarget as Leader;
                 case TargetSelection.LastOwner:
-                    return data.LastChangeSet.lastOwner;
+                    return data.LastChangeSet == null ? null : data.LastChangeSet.lastOwner;
             }
 
             return null;
