@@ -114,7 +114,7 @@ namespace NowhereProphet.Menu
 
 			timeRemainingOnInit   = nextDay.Subtract( today );
 			timeRemainingNow      = timeRemainingOnInit;
-			timeInitOffset        = -Time.unscaledTime;
+			timeInitOffset        = Time.unscaledTime;
 
 			SetMutators( Config.DailyRandomSeed() );
 		}
