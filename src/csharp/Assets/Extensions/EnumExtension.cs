@@ -15,7 +15,7 @@ public static class EnumExtension
         }
 
         // Not as good as the .NET 4 version of this function, but should be good enough
-        if (!Enum.IsDefined(value.GetType(), compareValue))
+        if (value.GetType() != compareValue.GetType())
         {
             throw new ArgumentException(string.Format(
                 "Enum type mismatch. The source enum is of type '{0}' compared to type '{1}'.", value.GetType(),
