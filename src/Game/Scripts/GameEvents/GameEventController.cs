@@ -493,7 +493,7 @@ namespace NowhereProphet.GameEvents {
         }
 
         private void ProcessDefinedEventLoss(GameEventLoss loss, Dictionary<int, int> followerWounds) {
-            List<Follower> filteredFollowers = ConvoyHolder.Instance.GetFollowers(loss.followerTag.Trim());
+            List<Follower> filteredFollowers = new List<Follower>(ConvoyHolder.Instance.GetFollowers(loss.followerTag.Trim()));
             if (filteredFollowers.Count == 0) {
                 return;
             }

@@ -508,7 +508,7 @@ namespace NowhereProphet
         public bool ResolveDefinedEventLoss(GameEventLoss loss)
         {
             Debug.Log("Resolving Loss " + loss.followerAmount + " TAG: " + loss.followerTag);
-            List<Follower> taggedFollowers = GetFollowers(loss.followerTag.Trim());
+            List<Follower> taggedFollowers = new List<Follower>(GetFollowers(loss.followerTag.Trim()));
             if (taggedFollowers.Count == 0)
                 return false;
 
