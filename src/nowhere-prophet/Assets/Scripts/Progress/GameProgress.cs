@@ -371,6 +371,7 @@ namespace NowhereProphet.Progress
 					{
 						// Try to load the backup
 						Load(true);
+						return;
 					}
 				}
 			}
@@ -388,6 +389,9 @@ namespace NowhereProphet.Progress
 		{
 			SaveFileWriter.DeleteSave(GetSaveName(), false, true);
 			GameStats.ClearScope(GameStatsScope.Total);
+			loadoutProgress = new List<LoadoutProgress>();
+			achievementProgress = new List<string>();
+			unlocks = new List<string>();
 		}
 	}
 }
