@@ -129,7 +129,7 @@ namespace NowhereProphet.Tests
             Assert.Equal(LocaStrings.messageConflictCardIllegalTarget, Object.FindObjectOfType<ScreenMessageView>().messageText.text);
         }
 
-        // Job (issue 11): input on the views: a follower card dragged from the hand onto a free slot of the player's grid is played.
+        // Job: input on the views: a follower card dragged from the hand onto a free slot of the player's grid is played.
         [Fact]
         public void AFollowerCardDraggedOntoAFreeSlotIsPlayedThroughTheController()
         {
@@ -149,7 +149,7 @@ namespace NowhereProphet.Tests
             Assert.DoesNotContain(card, d.GetHandCards(DeckType.Convoy, 0));
         }
 
-        // Job (issue 7): the player ends the turn; the AI plays legal actions on the enemy's turn until it ends it.
+        // Job: the player ends the turn; the AI plays legal actions on the enemy's turn until it ends it.
         [Fact]
         public void TheEnemyAIPlaysItsTurnAndEndsIt()
         {
@@ -263,7 +263,7 @@ namespace NowhereProphet.Tests
             Assert.Equal(attack, follower.Attack);
         }
 
-        // Job (issue 7): with a Strike in hand and the player leader in its reach, the AI plays the winning attack.
+        // Job: with a Strike in hand and the player leader in its reach, the AI plays the winning attack.
         [Fact]
         public void TheAITakesAMoveThatWinsAtOnce()
         {
@@ -339,7 +339,7 @@ namespace NowhereProphet.Tests
             Assert.Equal(LocaStrings.messageConflictCardNoMomentum, Object.FindObjectOfType<ScreenMessageView>().messageText.text);
         }
 
-        // Job (issue 11): the end-turn button's click ends the player's turn through the controller.
+        // Job: the end-turn button's click ends the player's turn through the controller.
         [Fact]
         public void ThePhaseButtonEndsTheTurn()
         {
@@ -351,7 +351,7 @@ namespace NowhereProphet.Tests
             Assert.Equal(ConflictAction.ActionType.EndTurn, d.GetLog().First(a => a != null && a.GetSide() == 0).actionType);
         }
 
-        // Job (issue 11): a hand card dropped on the leader's scrap power is scrapped: discarded and replaced
+        // Job: a hand card dropped on the leader's scrap power is scrapped: discarded and replaced
         // (DropWidgetScrap's events have no listener in the game: the drop lands on the power's view).
         [Fact]
         public void ACardDroppedOnTheScrapPowerIsScrapped()
