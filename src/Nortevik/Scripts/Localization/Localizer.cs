@@ -164,7 +164,6 @@ namespace Nortevik.Localization {
 				LoadFile(fileName, LanguageToIsoMapping.GetDefaultIsoCode());
 				return;
 			}
-			currentIsoCode = isoCode;
 
 			var pairs = LocalizedFileParser.Parse(fileText.text);
 			foreach (var it in pairs) {

@@ -473,7 +473,6 @@ namespace NowhereProphet.Convoy.Views
 			bool[] v_used = new bool[numViewsPerPage];
 			bool[] viewMoveDoAnim = new bool[numViewsPerPage];
 			Vector2[] viewTargetPos = new Vector2[numViewsPerPage];
-			int newIndex = 0;
 			int freeViewIndex;
 
 			// Find and reposition views that already show an element we want to keep showing
@@ -490,7 +489,6 @@ namespace NowhereProphet.Convoy.Views
 				v_used[freeViewIndex] = true;
 				viewTargetPos[freeViewIndex] = GetPositionForViewIndex(i);
 				viewMoveDoAnim[freeViewIndex] = true;
-				newIndex++;
 			}
 
 			// Find unused views that have an element outside the page, and reposition those
@@ -511,7 +509,6 @@ namespace NowhereProphet.Convoy.Views
 				viewDoAnim[i] = true;
 				v_used[freeViewIndex] = true;
 				elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(i);
-				newIndex++;
 				elementViews[freeViewIndex].gameObject.SetActive(true);
 			}
 
@@ -547,7 +544,6 @@ namespace NowhereProphet.Convoy.Views
 				{
 					viewDoAnim[j] = true;
 					elementViews[freeViewIndex].transform.GetComponent<RectTransform>().anchoredPosition3D = GetPositionForViewIndex(j);
-					newIndex++;
 					SetElementView(elementViews[freeViewIndex], filteredElements[startIndex + j]);
 					elementViews[freeViewIndex].gameObject.SetActive(true);
 				}
