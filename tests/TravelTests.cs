@@ -289,6 +289,10 @@ namespace NowhereProphet.Tests
             Assert.NotNull(route.EndNode);
             Assert.NotSame(route.StartNode, route.EndNode);
             Assert.Contains(route.routeNodes, n => n.HasLocation());
+
+            // Road events are weighted to negative ones; a mixed event is rare and comes at most once a road.
+            var steps = a.routes.Where(r => r != null).SelectMany(r => r.routeRoads).SelectMany(r => r.eventSteps).ToList();
+            Assert.True(steps.Count(s => s.eventType == GameEventType.Negative) > steps.Count(s => s.eventType == GameEventType.Mixed));
         }
 
         [Fact]

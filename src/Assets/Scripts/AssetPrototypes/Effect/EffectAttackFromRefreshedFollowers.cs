@@ -12,6 +12,9 @@ namespace NowhereProphet.AssetPrototypes.Effects
         public override void DoEffect(ConflictData data, Leader owner, BoardToken target, IEffectSource source,
             List<Command> commands)
         {
+            if (owner == null || target == null || !(target is IBoardTokenDamageable))
+                return;
+
             var followers = data.GetAllFollowersByOwner(owner.ownerSide);
             int refreshedFollowers = 0;
             for (int i = 0; i < followers.Count; i++)
@@ -19,9 +22,6 @@ namespace NowhereProphet.AssetPrototypes.Effects
                 if (!followers[i].isExhausted)
                     refreshedFollowers++;
             }
-
-            if (owner == null || target == null || !(target is IBoardTokenDamageable))
-                return;
 
             var attack = new Attack();
             attack.damage = refreshedFollowers * multiplier;

@@ -85,13 +85,13 @@ namespace NowhereProphet.Travel.RouteGeneration
                 else if ((rnd -= encounterChance) < negativeChance)
                 {
                  
-                    type = GameEventType.Mixed;
+                    type = GameEventType.Negative;
                     negativeChance *= 0.5f;
                 }
                 else if ((rnd -= negativeChance) < mixedChance)
                 {
         
-                    type = GameEventType.Negative;
+                    type = GameEventType.Mixed;
                     mixedChance = 0;
                 }
                 else
